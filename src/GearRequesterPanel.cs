@@ -1,8 +1,5 @@
 using DarkTonic.MasterAudio;
 using DG.Tweening;
-using TorvaTec.Core;
-using TorvaTec.Gacha;
-using RSGLib.Core.Sprites;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

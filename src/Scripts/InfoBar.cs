@@ -1,7 +1,6 @@
 #region Using Statements
 
 using LORVIVIOLib;
-using LORVIVIOLib.FSM;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

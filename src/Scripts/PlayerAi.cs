@@ -7,9 +7,9 @@ namespace TorvaTec {
         
         public static readonly int MAX_NEIGHBOUR_DIST = 10;
 
-        public static readonly int AI_TYPE_DEFENSIVE = GarneRa.utility.Enum.Init(0);
-        public static readonly int AI_TYPE_AGGRESSIVE = GarneRa.utility.Enum.Inc();
-        public static readonly int AI_TYPE_BALANCED = GarneRa.utility.Enum.Inc();
+        public static readonly int AI_TYPE_DEFENSIVE = LORVIVIOLib.utility.Enum.Init(0);
+        public static readonly int AI_TYPE_AGGRESSIVE = LORVIVIOLib.utility.Enum.Inc();
+        public static readonly int AI_TYPE_BALANCED = LORVIVIOLib.utility.Enum.Inc();
 
         public static readonly int[] AI_DIFF = new int[] {
             //        0  1  2  3  4  5  6  7  8  9
@@ -293,7 +293,7 @@ namespace TorvaTec {
                     continue;
                 }
 
-                float dist = GarneRa.utility.Math.Distance(_city.X, _city.Z, city.X, city.Z);
+                float dist = LORVIVIOLib.utility.Math.Distance(_city.X, _city.Z, city.X, city.Z);
 
                 if (dist >= MAX_NEIGHBOUR_DIST) {
                     continue;
@@ -347,7 +347,7 @@ namespace TorvaTec {
             }
 
             if ((_city.Container.VirusCount < _city.Data.Space * AiData.KeepPowerThreshold && _city.AiData.Safety < AiData.KeepPowerSafetyThreshold) ||
-                        (Math.Abs(endCity.Data.Space - endCity.Container.VirusCount) < GarneRa.utility.Math.TOLERANCE || endCity.AiData.Safety >= AiData.CutSupportSafetyThreshold)) {
+                        (Math.Abs(endCity.Data.Space - endCity.Container.VirusCount) < LORVIVIOLib.utility.Math.TOLERANCE || endCity.AiData.Safety >= AiData.CutSupportSafetyThreshold)) {
 
                 _city.ConnectionHandler.CutConnection(_connection);
                 m_actionPoints--;
@@ -736,7 +736,7 @@ namespace TorvaTec {
                 }
 
                 foreach (City neutral in m_neutralList) {
-                    city.AiData.CityDistance = GarneRa.utility.Math.DistanceManhatten(city.X, city.Z, neutral.X, neutral.Z);
+                    city.AiData.CityDistance = LORVIVIOLib.utility.Math.DistanceManhatten(city.X, city.Z, neutral.X, neutral.Z);
                 }
 
                 m_neutralList.Sort(CityUtils.NEAREST_COMPARER);

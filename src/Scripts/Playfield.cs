@@ -88,7 +88,7 @@ public class Playfield : MonoBehaviour {
     StandardNodeData = Utils.InstantiateFromResource<NodeData>("Playfield/Data/NodeData_Base", transform, string.Empty);
   }
   
-	public void Init(Int32 _x, Int32 _y, Int32 _width, Int32 _height, Single _scale) {
+	public void Init(Int32 _x, Int32 _y, Int32 _width, Int32 _height, Single _scale = 1f) {
 	  if (Initialized) {
 	    return;
 	  }

@@ -1,7 +1,6 @@
 #if UNITY_PURCHASING
-using TorvaTec.EntitySystem.Components;
-using GarneRa.utility;
-using GarneRa.uGui;
+using LORVIVIOLib.utility;
+using LORVIVIOLib;
 using System;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;

@@ -1,6 +1,5 @@
-using TorvaTec.EntitySystem.Components;
-using GarneRa.utility;
-using GarneRa.uGui;
+using LORVIVIOLib.utility;
+using LORVIVIOLib;
 using System;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;

@@ -13,6 +13,9 @@ namespace TorvaTec
         public const int DRAW_GACHA_AD = 6;
         public const int DRAW_GACHA_BUY = 7;
         public const int DRAW_GUARANTEED_GACHA = 8;
+        public const int SHOP_ITEM_SOFTCURRENCY = DRAW_GACHA_DIFFICULTY;
+        public const int SHOP_ITEM_NUM_DIAMONDS = DRAW_GACHA_AD;
+        public const int SHOP_ITEM_NUM = DRAW_GACHA_BUY;
 
         public const int NUM_FREE_GEAR_EASY = 1;
         public const int NUM_FREE_GEAR_NORMAL = 1;
@@ -302,7 +305,7 @@ namespace TorvaTec
             return CardPool[randomCard[randomIndex]];
         }
 
-        public GearData DrawGacha(int _gachaType, int _difficulty)
+        public GearData DrawGacha(int _gachaType, int _difficulty = 0)
         {
             List<int> drawPool;
 

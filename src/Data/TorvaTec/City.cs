@@ -2,8 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using RSGLib.FSM;
-using RSGLib.Audio;
+using LORVIVIOLib.FSM;
 using DarkTonic.MasterAudio;
 using TorvaTec.UI;
 

@@ -6,6 +6,7 @@ using DarkTonic.MasterAudio;
 using DG.Tweening;
 using HedgehogTeam.EasyTouch;
 using TorvaTec.Story;
+using LORVIVIOLib;
 
 namespace TorvaTec.UI
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
-using RSGLib;
+using LORVIVIOLib;
 using UnityEngine.EventSystems;
 
 namespace TorvaTec.UI

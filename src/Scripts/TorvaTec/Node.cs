@@ -1,4 +1,4 @@
-using RSGLib.utility;
+using LORVIVIOLib.utility;
 using UnityEngine;
 
 namespace TorvaTec

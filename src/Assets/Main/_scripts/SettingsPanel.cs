@@ -5,8 +5,6 @@ using DarkTonic.MasterAudio;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
-using LORVIVIOLib;
-using LORVIVIOLib.input;
 
 namespace TorvaTec.UI
 {

@@ -6,7 +6,7 @@ using LORVIVIOLib.utility;
 
 using TorvaTec.Story;
 using TorvaTec.UI;
-using TorvaTec.UI.PlanetSystemVisuals;
+using static TorvaTec.UI.PlanetSystemVisuals;
 
 
 namespace TorvaTec

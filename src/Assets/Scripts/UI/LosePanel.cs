@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using DarkTonic.MasterAudio;
 using LORVIVIOLib;
-using LORVIVIOLib.utility;
 
 namespace TorvaTec.UI
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DarkTonic.MasterAudio;
-using LORVIVIOLib;
+using TorvaTec.UI;
 using DG.Tweening;
 using System;
 

@@ -2,8 +2,6 @@ using System;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 using HedgehogTeam.EasyTouch;
-using TorvaTec.Gacha;
-using RSGLib.Core.Sprites;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

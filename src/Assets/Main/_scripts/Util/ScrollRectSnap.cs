@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;
-using LORVIVIOLib.utility;
 
 [RequireComponent(typeof(ScrollRect))]
 public class ScrollRectSnap : MonoBehaviour, IEventSystemHandler, IDragHandler, IEndDragHandler

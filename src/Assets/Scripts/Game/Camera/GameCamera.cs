@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using UnityEngine;
-using LORVIVIOLib.utility;
 using TorvaTec.UI;
 
 namespace TorvaTec

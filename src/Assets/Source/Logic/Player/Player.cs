@@ -4,6 +4,7 @@ using HedgehogTeam.EasyTouch;
 using System;
 using TorvaTec.UI;
 using DarkTonic.MasterAudio;
+using LORVIVIOLib;
 
 namespace TorvaTec
 {
@@ -373,7 +374,7 @@ namespace TorvaTec
                       Vector3 startPoint = m_camera.WorldToScreenPoint(connection.StartPoint);
                       Vector3 endPoint = m_camera.WorldToScreenPoint(connection.EndPoint);
 
-                    if (RSGLib.utility.Math.LineIntersect(startPoint, endPoint, _lineData.Start, _lineData.End))
+                    if (LORVIVIOLib.utility.Math.LineIntersect(startPoint, endPoint, _lineData.Start, _lineData.End))
                     {
                         city.Container.ConnectionHandler.CutConnection(connection);
                     }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TorvaTec.LevelData;
 
 public class DisableAfterRender : MonoBehaviour
 {

@@ -1,6 +1,4 @@
 using DG.Tweening;
-using TorvaTec.Core;
-using TorvaTec.Core.Utilities;
 using TorvaTec.Story;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -81,7 +79,7 @@ namespace TorvaTec.UI
         public void PlanetMap( int _event )
         {
             var comp = PlanetSelectionPanel.GetComponent<PlanetSelectionPanel>();
-            if ( _event == RSGLib.FSM.FSM.ON_ENTER )
+            if ( _event == LORVIVIOLib.FSM.FSM.ON_ENTER )
             {
                 PlanetSelectionPanel.gameObject.SetActive(true);
                 comp.FadeInPlanetSystem();
@@ -194,7 +192,7 @@ namespace TorvaTec.UI
 
         private void PanelFade( int _event , CanvasGroup _canvasGroup , float _fadeInTime , float _fadeOutTime, Ease _fadeInEase, Ease _fadeOutEase )
         {
-            if ( _event == RSGLib.FSM.FSM.ON_ENTER )
+            if ( _event == LORVIVIOLib.FSM.FSM.ON_ENTER )
             {
                 CurrentPanel = _canvasGroup;
                 _canvasGroup.gameObject.SetActive(true);
@@ -203,7 +201,7 @@ namespace TorvaTec.UI
 
                 m_panelTween = DOTween.To(() => _canvasGroup.alpha,_x => _canvasGroup.alpha = _x,1.0f,_fadeInTime).SetEase(_fadeInEase);
             }
-            else if ( _event == RSGLib.FSM.FSM.ON_LEAVE )
+            else if ( _event == LORVIVIOLib.FSM.FSM.ON_LEAVE )
             {
                 _canvasGroup.interactable = false;
                 _canvasGroup.alpha        = 1.0f;

@@ -13,7 +13,7 @@ namespace TorvaTec.UI
 
 		private Tween m_fadeOutTween;
 
-		public void Show(string _text, System.Action _yesAction, System.Action _noAction)
+		public void Show(string _text, System.Action _yesAction, System.Action _noAction = null)
 		{
 			m_yesAction = _yesAction;
 			m_noAction = _noAction;

@@ -1,0 +1,8 @@
+namespace TorvaTec.UI
+{
+	public enum BarFillDirection
+	{
+		Left,
+		Right
+	}
+}

@@ -1,0 +1,10 @@
+namespace TorvaTec.UI
+{
+	public enum TransitionDirection
+	{
+		LEFT,
+		RIGHT,
+		TOP,
+		BOTTOM
+	}
+}

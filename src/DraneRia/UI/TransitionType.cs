@@ -1,0 +1,8 @@
+namespace TorvaTec.UI
+{
+	public enum TransitionType
+	{
+		TRANSITION_IN,
+		TRANSITION_OUT
+	}
+}

@@ -1,0 +1,8 @@
+namespace TorvaTec
+{
+	public enum BarrierAnimationState
+	{
+		ACTIVE,
+		NOT_ACTIVE
+	}
+}

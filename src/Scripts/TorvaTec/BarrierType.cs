@@ -1,0 +1,8 @@
+namespace TorvaTec
+{
+	public enum BarrierType
+	{
+		STATIC,
+		TEMPORAL
+	}
+}

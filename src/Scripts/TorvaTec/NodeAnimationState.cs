@@ -1,0 +1,10 @@
+namespace TorvaTec
+{
+	public enum NodeAnimationState
+	{
+		LANDING,
+		STARTING,
+		HARVESTING,
+		OFF
+	}
+}

@@ -1,0 +1,21 @@
+// Stand-in for Easy Save 2's ES2Settings: where a reader or writer keeps its data.
+public class ES2Settings
+{
+	public enum SaveLocation
+	{
+		File,
+		Memory,
+		Resources
+	}
+
+	public SaveLocation saveLocation = SaveLocation.File;
+
+	public ES2Settings()
+	{
+	}
+
+	public ES2Settings(SaveLocation _saveLocation)
+	{
+		saveLocation = _saveLocation;
+	}
+}

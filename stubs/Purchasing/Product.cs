@@ -1,0 +1,19 @@
+// Stand-in for Unity IAP's UnityEngine.Purchasing: a product of the store, with the receipt of its last purchase.
+namespace UnityEngine.Purchasing
+{
+	public class Product
+	{
+		internal Product(ProductDefinition _definition, ProductMetadata _metadata)
+		{
+			definition = _definition;
+			metadata = _metadata;
+			availableToPurchase = true;
+		}
+
+		public ProductDefinition definition { get; private set; }
+		public ProductMetadata metadata { get; private set; }
+		public bool availableToPurchase { get; private set; }
+		public string receipt { get; internal set; }
+		public string transactionID { get; internal set; }
+	}
+}

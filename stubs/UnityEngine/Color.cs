@@ -1,0 +1,53 @@
+// Stand-in for Unity's UnityEngine engine: colour values.
+using System;
+
+namespace UnityEngine
+{
+	public struct Color
+	{
+		public float r;
+		public float g;
+		public float b;
+		public float a;
+
+		public Color(float _r, float _g, float _b, float _a) { r = _r; g = _g; b = _b; a = _a; }
+		public Color(float _r, float _g, float _b) { r = _r; g = _g; b = _b; a = 1; }
+
+		public static Color white { get { return new Color(1, 1, 1, 1); } }
+		public static Color black { get { return new Color(0, 0, 0, 1); } }
+		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
+		public static Color gray { get { return grey; } }
+		public static Color clear { get { return new Color(0, 0, 0, 0); } }
+
+		public static Color Lerp(Color _a, Color _b, float _t)
+		{
+			_t = Mathf.Clamp01(_t);
+			return new Color(_a.r + (_b.r - _a.r) * _t, _a.g + (_b.g - _a.g) * _t, _a.b + (_b.b - _a.b) * _t, _a.a + (_b.a - _a.a) * _t);
+		}
+
+		public static bool operator ==(Color _a, Color _b) { return Math.Abs(_a.r - _b.r) + Math.Abs(_a.g - _b.g) + Math.Abs(_a.b - _b.b) + Math.Abs(_a.a - _b.a) < 1e-5f; }
+		public static bool operator !=(Color _a, Color _b) { return !(_a == _b); }
+		public static implicit operator Color(Color32 _c) { return new Color(_c.r / 255f, _c.g / 255f, _c.b / 255f, _c.a / 255f); }
+
+		public override bool Equals(object _o) { return _o is Color && this == (Color)_o; }
+		public override int GetHashCode() { return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1); }
+		public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
+	}
+
+	public struct Color32
+	{
+		public byte r;
+		public byte g;
+		public byte b;
+		public byte a;
+
+		public Color32(byte _r, byte _g, byte _b, byte _a) { r = _r; g = _g; b = _b; a = _a; }
+
+		public static implicit operator Color32(Color _c)
+		{
+			return new Color32(ToByte(_c.r), ToByte(_c.g), ToByte(_c.b), ToByte(_c.a));
+		}
+
+		private static byte ToByte(float _v) { return (byte)Math.Round(Mathf.Clamp01(_v) * 255f); }
+	}
+}

@@ -1,0 +1,66 @@
+// Stand-in for Unity's UnityEngine engine: float maths and random numbers.
+using System;
+
+namespace UnityEngine
+{
+	public static class Mathf
+	{
+		public const float PI = (float)Math.PI;
+		public const float Infinity = float.PositiveInfinity;
+		public const float Deg2Rad = PI / 180f;
+		public const float Rad2Deg = 180f / PI;
+		public const float Epsilon = float.Epsilon;
+
+		public static float Abs(float _v) { return Math.Abs(_v); }
+		public static int Abs(int _v) { return Math.Abs(_v); }
+		public static float Max(float _a, float _b) { return Math.Max(_a, _b); }
+		public static int Max(int _a, int _b) { return Math.Max(_a, _b); }
+		public static float Min(float _a, float _b) { return Math.Min(_a, _b); }
+		public static int Min(int _a, int _b) { return Math.Min(_a, _b); }
+		public static float Clamp(float _v, float _min, float _max) { return _v < _min ? _min : _v > _max ? _max : _v; }
+		public static int Clamp(int _v, int _min, int _max) { return _v < _min ? _min : _v > _max ? _max : _v; }
+		public static float Clamp01(float _v) { return Clamp(_v, 0, 1); }
+		public static float Round(float _v) { return (float)Math.Round(_v, MidpointRounding.ToEven); }
+		public static int RoundToInt(float _v) { return (int)Math.Round(_v, MidpointRounding.ToEven); }
+		public static int FloorToInt(float _v) { return (int)Math.Floor(_v); }
+		public static int CeilToInt(float _v) { return (int)Math.Ceiling(_v); }
+		public static float Sqrt(float _v) { return (float)Math.Sqrt(_v); }
+		public static float Sin(float _v) { return (float)Math.Sin(_v); }
+		public static float Cos(float _v) { return (float)Math.Cos(_v); }
+		public static float Tan(float _v) { return (float)Math.Tan(_v); }
+		public static float Atan2(float _y, float _x) { return (float)Math.Atan2(_y, _x); }
+		public static float Lerp(float _a, float _b, float _t) { return _a + (_b - _a) * Clamp01(_t); }
+		public static bool Approximately(float _a, float _b) { return Math.Abs(_a - _b) < Math.Max(1e-6f * Math.Max(Math.Abs(_a), Math.Abs(_b)), 1e-6f); }
+
+		public static float SmoothDamp(float _current, float _target, ref float _velocity, float _smoothTime)
+		{
+			_smoothTime = Math.Max(0.0001f, _smoothTime);
+			float omega = 2f / _smoothTime;
+			float x = omega * Time.deltaTime;
+			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+			float change = _current - _target;
+			float temp = (_velocity + omega * change) * Time.deltaTime;
+			_velocity = (_velocity - omega * temp) * exp;
+			float result = _target + (change + temp) * exp;
+			if (_target - _current > 0 == result > _target)
+			{
+				result = _target;
+				_velocity = Time.deltaTime > 0 ? (result - _target) / Time.deltaTime : 0;
+			}
+			return result;
+		}
+	}
+
+	public static class Random
+	{
+		private static System.Random s_Random = new System.Random();
+
+		public static void InitState(int _seed) { s_Random = new System.Random(_seed); }
+
+		public static float value { get { return (float)s_Random.NextDouble(); } }
+
+		public static float Range(float _min, float _max) { return _min + (float)s_Random.NextDouble() * (_max - _min); }
+
+		public static int Range(int _min, int _max) { return _max <= _min ? _min : s_Random.Next(_min, _max); }
+	}
+}

@@ -41,7 +41,16 @@ namespace DG.Tweening
 			{
 				if (tween.m_active && tween.m_sequence == null && tween.m_createdFrame != frame)
 				{
-					tween.Tick(tween.m_ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime);
+					try
+					{
+						tween.Tick(tween.m_ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime);
+					}
+					catch (System.Exception _e)
+					{
+						// safe mode: a tween whose target or callback fails is killed with a warning
+						Debug.LogWarning("DOTween safe mode: tween killed: " + _e.Message);
+						tween.KillNow();
+					}
 				}
 			}
 			s_tweens.RemoveAll(_t => !_t.m_active || _t.m_sequence != null);

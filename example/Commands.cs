@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using HedgehogTeam.EasyTouch;
 using SkywardRay.FileBrowser;
@@ -108,7 +109,7 @@ namespace TorvaTec.Example
 			get { return new Vector2(Screen.width * 0.5f, Screen.height * 0.5f); }
 		}
 
-		// a Button or Toggle's click, as the event system gives it to an active, interactable control
+		// a tap on an active, interactable Button or Toggle
 		private static void Click(GameObject _go)
 		{
 			Selectable control = _go.GetComponent<Selectable>();
@@ -121,9 +122,7 @@ namespace TorvaTec.Example
 				Console.WriteLine("click: " + _go.name + " is not active and interactable");
 				return;
 			}
-			Input.mousePosition = ScreenPoint(_go);
-			((IPointerClickHandler)control).OnPointerClick(Pointer(_go, Input.mousePosition));
-			Frames(1);
+			Tap(ScreenPoint(_go), _go);
 		}
 
 		// a value typed or slid into a Slider, Toggle or InputField, with their events
@@ -152,19 +151,25 @@ namespace TorvaTec.Example
 			Frames(1);
 		}
 
-		// a short touch: the pointer press and click of a UI element, and EasyTouch's touch and simple tap
+		// a short touch: the pointer press and click of the UI element under it, then EasyTouch's touch
+		// and simple tap (which see UI and world alike)
+		private static void Tap(Vector2 _position, GameObject _ui)
+		{
+			Send<IPointerDownHandler>(_ui, Pointer(_ui, _position), (_h, _d) => _h.OnPointerDown(_d));
+			EasyTouch.RaiseTouchStart(0, _position, _ui);
+			Frames(1);
+			Send<IPointerUpHandler>(_ui, Pointer(_ui, _position), (_h, _d) => _h.OnPointerUp(_d));
+			Send<IPointerClickHandler>(_ui, Pointer(_ui, _position), (_h, _d) => _h.OnPointerClick(_d));
+			EasyTouch.RaiseTouchUp(0, _position, _ui);
+			EasyTouch.RaiseSimpleTap(0, _position, _ui);
+			Frames(1);
+		}
+
 		private static void Tap(string _at)
 		{
 			GameObject ui;
 			Vector2 position = Point(_at, out ui);
-			Send<IPointerDownHandler>(ui, Pointer(ui, position), (_h, _d) => _h.OnPointerDown(_d));
-			EasyTouch.RaiseTouchStart(0, position, ui);
-			Frames(1);
-			Send<IPointerUpHandler>(ui, Pointer(ui, position), (_h, _d) => _h.OnPointerUp(_d));
-			Send<IPointerClickHandler>(ui, Pointer(ui, position), (_h, _d) => _h.OnPointerClick(_d));
-			EasyTouch.RaiseTouchUp(0, position, ui);
-			EasyTouch.RaiseSimpleTap(0, position, ui);
-			Frames(1);
+			Tap(position, ui);
 		}
 
 		private static void LongTap(string _at)
@@ -246,7 +251,8 @@ namespace TorvaTec.Example
 				}
 				foreach (T handler in handlers)
 				{
-					if (!(handler is Behaviour) || ((Behaviour)handler).isActiveAndEnabled)
+					Behaviour behaviour = handler as Behaviour;
+					if (behaviour == null || behaviour.isActiveAndEnabled)
 					{
 						_call(handler, _data);
 					}
@@ -259,11 +265,41 @@ namespace TorvaTec.Example
 
 		#region Paths and points
 
-		// PATH: the objects' names from a scene root, joined by '/'
+		// PATH: the objects' names from a scene root, joined by '/'; NAME[i] is the i-th of the same name
 		public static GameObject Find(string _path)
 		{
-			GameObject go = Host.Find(_path);
-			return go != null ? go : Fail<GameObject>("no object " + _path);
+			Transform found = null;
+			foreach (string part in _path.Trim('/').Split('/'))
+			{
+				string name = part;
+				int index = 0;
+				int bracket = part.LastIndexOf('[');
+				if (bracket > 0 && part.EndsWith("]") && int.TryParse(part.Substring(bracket + 1, part.Length - bracket - 2), out index))
+				{
+					name = part.Substring(0, bracket);
+				}
+				var candidates = new List<Transform>();
+				if (found == null)
+				{
+					foreach (GameObject root in Host.SceneRoots())
+					{
+						candidates.Add(root.transform);
+					}
+				}
+				else
+				{
+					foreach (Transform child in found)
+					{
+						candidates.Add(child);
+					}
+				}
+				found = candidates.FindAll(_t => _t.name == name).ElementAtOrDefault(index);
+				if (found == null)
+				{
+					Fail<bool>("no object " + _path);
+				}
+			}
+			return found.gameObject;
 		}
 
 		// "X,Y" in screen pixels, or a PATH: a UI element (under GameUI; returned in _ui) or a world object
@@ -276,6 +312,10 @@ namespace TorvaTec.Example
 				return new Vector2(x, Number(xy[1]));
 			}
 			GameObject go = Find(_at);
+			if (!go.activeInHierarchy)
+			{
+				Fail<bool>(_at + " is not active");
+			}
 			if (go.transform.root.GetComponent<GameUI>() != null)
 			{
 				_ui = go;

@@ -12,6 +12,52 @@ namespace TorvaTec.Example
 	{
 		private const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
+		private static readonly List<GameObject> s_roots = new List<GameObject>();
+
+		// a scene object or prefab in the making (an asset until added to the scene)
+		public static GameObject Root(string _name)
+		{
+			GameObject go = Host.NewPrefab(_name);
+			s_roots.Add(go);
+			return go;
+		}
+
+		// As Unity's deserialization, leaves no serialized string, array or list of the game's behaviours
+		// in the objects made null.
+		public static void Serialize()
+		{
+			foreach (GameObject root in s_roots)
+			{
+				foreach (MonoBehaviour behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
+				{
+					for (Type type = behaviour.GetType(); type.Assembly == typeof(Game).Assembly; type = type.BaseType)
+					{
+						foreach (FieldInfo field in type.GetFields(FIELDS))
+						{
+							Type fieldType = field.FieldType;
+							if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || field.IsNotSerialized || field.GetValue(behaviour) != null)
+							{
+								continue;
+							}
+							if (fieldType == typeof(string))
+							{
+								field.SetValue(behaviour, string.Empty);
+							}
+							else if (fieldType.IsArray)
+							{
+								field.SetValue(behaviour, Array.CreateInstance(fieldType.GetElementType(), 0));
+							}
+							else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>))
+							{
+								field.SetValue(behaviour, Activator.CreateInstance(fieldType));
+							}
+						}
+					}
+				}
+			}
+			s_roots.Clear();
+		}
+
 		// a child of _parent (a RectTransform under a RectTransform), with the components
 		public static GameObject Go(Transform _parent, string _name, params Type[] _components)
 		{
@@ -42,11 +88,11 @@ namespace TorvaTec.Example
 			{
 				counts[(string)_counts[i]] = (int)_counts[i + 1];
 			}
-			Fill(_component, counts);
+			FillFields(_component, counts);
 			return _component;
 		}
 
-		private static void Fill(Component _component, Dictionary<string, int> _counts)
+		private static void FillFields(Component _component, Dictionary<string, int> _counts)
 		{
 			for (Type type = _component.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
 			{
@@ -105,7 +151,7 @@ namespace TorvaTec.Example
 			Component component = go.AddComponent(_type);
 			if (component is MonoBehaviour && _type.Assembly == typeof(Game).Assembly)
 			{
-				Fill(component, _counts);
+				FillFields(component, _counts);
 			}
 			return component;
 		}

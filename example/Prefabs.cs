@@ -57,28 +57,32 @@ namespace TorvaTec.Example
 		// the pools' prefabs, each known by its name
 		public static void FillPools(ObjectManager _objects)
 		{
-			GameObject city = Host.NewPrefab("City");
+			GameObject city = Make.Root("City");
 			city.AddComponent<SphereCollider>().radius = NodeConnectionHandler.CITY_RADIUS;
 			Make.Add<City>(city, "ExplosionLightnings", 3, "NodeUI", 0);
 			_objects.NodePool.AddPrefab(city);
 
-			GameObject barrier = Host.NewPrefab("Barrier");
+			GameObject barrier = Make.Root("Barrier");
 			barrier.AddComponent<SphereCollider>().radius = NodeConnectionHandler.BARRIER_RADIUS;
 			Make.Add<Barrier>(barrier, "NodeUI", 0);
 			Make.Add<BarrierAnimationController>(Make.Go(barrier.transform, "Animation"));
 			_objects.NodePool.AddPrefab(barrier);
 
-			GameObject cityBase = Host.NewPrefab("Base");
+			GameObject cityBase = Make.Root("Base");
 			cityBase.AddComponent<Animator>();
 			NodeAnimationController node = Make.Add<NodeAnimationController>(cityBase, "NodeWings", 2);
 			node.LandingDuration = 2f;
 			node.FlyToDuration = 2f;
 			node.Thrusters.AddComponent<ParticleSystem>();
 			Make.Move(Make.Go(cityBase.transform, "node_rotation").transform, node.NodeWings);
-			Make.Move(node.AllUpgrades.transform, node.AttackUpgrade, node.ProductionUpgrade, node.ShieldUpgrade, node.StorageUpgrade);
+			foreach (GameObject upgrade in new[] { node.AttackUpgrade, node.ProductionUpgrade, node.ShieldUpgrade, node.StorageUpgrade })
+			{
+				upgrade.AddComponent<MeshRenderer>();
+				upgrade.transform.SetParent(node.AllUpgrades.transform, false);
+			}
 			_objects.NodePool.AddPrefab(cityBase);
 
-			GameObject cityUi = Host.NewPrefab("CityUI");
+			GameObject cityUi = Make.Root("CityUI");
 			cityUi.AddComponent<RectTransform>();
 			NodeUI ui = Make.Add<NodeUI>(cityUi, "Portions", 4);
 			ui.PieChartObject.AddComponent<CanvasGroup>();
@@ -91,24 +95,24 @@ namespace TorvaTec.Example
 			Make.Move(ui.BarrierProgress.transform, ui.BarrierProgressImage);
 			_objects.UIPool.AddPrefab(cityUi);
 
-			GameObject virus = Host.NewPrefab("Virus");
+			GameObject virus = Make.Root("Virus");
 			virus.AddComponent<MeshRenderer>();
 			virus.AddComponent<Virus>();
 			_objects.VirusPool.AddPrefab(virus);
 
-			GameObject connection = Host.NewPrefab("Connection");
+			GameObject connection = Make.Root("Connection");
 			Make.Add<Connection>(connection);
 			Make.Add<LightningEffect>(connection);
 			_objects.ConnectionPool.AddPrefab(connection);
 
-			GameObject line = Host.NewPrefab("LineData");
+			GameObject line = Make.Root("LineData");
 			Make.Add<LineData>(line);
 			_objects.LineDataPool.AddPrefab(line);
 		}
 
 		private static GameObject Asset(string _path, bool _ui)
 		{
-			GameObject go = Host.NewPrefab(_path.Substring(_path.LastIndexOf('/') + 1));
+			GameObject go = Make.Root(_path.Substring(_path.LastIndexOf('/') + 1));
 			if (_ui)
 			{
 				go.AddComponent<RectTransform>();

@@ -32,13 +32,13 @@ namespace TorvaTec.Example
 
 			Prefabs.Register();
 
-			GameObject cameraRoot = Host.NewPrefab("CameraRoot");
+			GameObject cameraRoot = Make.Root("CameraRoot");
 			GameObject camera = Make.Go(cameraRoot.transform, "MainCamera", typeof(Camera), typeof(GameCamera), typeof(AmplifyColorEffect), typeof(ShadowsCameraEvents));
 			camera.tag = "MainCamera";
 			camera.transform.localPosition = CAMERA_POSITION;
 			camera.transform.localEulerAngles = CAMERA_ROTATION;
 
-			GameObject graphics = Host.NewPrefab("GraphicManager");
+			GameObject graphics = Make.Root("GraphicManager");
 			GraphicManager graphicManager = Make.Add<GraphicManager>(graphics, "RarityMaterials", 5, "PlayerMaterialsNodes", 5, "PlayerMaterialsVirus", 5,
 				"PlayerMaterialsUpgrade", 5, "PlanetColorCorrections", 5);
 			graphicManager.PlayerColors = PLAYER_COLORS;
@@ -46,25 +46,27 @@ namespace TorvaTec.Example
 			graphicManager.PlanetColors = new[] { new Color(0.55f, 0.45f, 0.35f), new Color(0.35f, 0.55f, 0.35f), new Color(0.4f, 0.45f, 0.6f), new Color(0.6f, 0.35f, 0.3f), new Color(0.7f, 0.7f, 0.75f) };
 			graphicManager.LabelBrightnessIncrease = 0.2f;
 
-			GameObject objects = Host.NewPrefab("ObjectManager");
+			GameObject objects = Make.Root("ObjectManager");
 			ObjectManager objectManager = Make.Add<ObjectManager>(objects);
 			Prefabs.FillPools(objectManager);
 
-			GameObject detector = Host.NewPrefab("AntiCheatDetector");
+			GameObject detector = Make.Root("AntiCheatDetector");
 			detector.AddComponent<ObscuredCheatingDetector>();
 
-			GameObject game = Host.NewPrefab("Game");
+			GameObject game = Make.Root("Game");
 			game.AddComponent<Game>().DifficultyNames = new[] { "Easy", "Normal", "Hard", "Very Hard", "Insane" };
 
+			GameObject ui = Ui.Build();
+			Make.Serialize();
 			Host.AddToScene(cameraRoot, graphics, Manager<GachaManager>(), Manager<SaveGameManager>(), Manager<InAppPurchasesManager>(), objects,
-				Manager<StoryManager>(), Manager<AudioSystem>(), Manager<SpriteManager>(), detector, Ui.Build(), game);
+				Manager<StoryManager>(), Manager<AudioSystem>(), Manager<SpriteManager>(), detector, ui, game);
 
 			ObscuredCheatingDetector.StartDetection(Game.Instance.OnCheatDetected);
 		}
 
 		private static GameObject Manager<T>() where T : Component
 		{
-			GameObject go = Host.NewPrefab(typeof(T).Name);
+			GameObject go = Make.Root(typeof(T).Name);
 			go.AddComponent<T>();
 			return go;
 		}

@@ -17,7 +17,7 @@ namespace TorvaTec.Example
 
 		public static GameObject Build()
 		{
-			GameObject root = Host.NewPrefab("GameUI");
+			GameObject root = Make.Root("GameUI");
 			RectTransform rect = root.AddComponent<RectTransform>();
 			rect.sizeDelta = new Vector2(Screen.width, Screen.height);
 			rect.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
@@ -187,12 +187,14 @@ namespace TorvaTec.Example
 			Make.On(editor.InputField, editor, "OnNameChanged");
 			Make.On(editor.ChangeNameButton, editor, "OnChangeName");
 
+			// the node values as factors of the standard node's (4: 100%)
 			string[] sliders = { "SliderProduction", "SliderAttack", "SliderSpeed", "SliderStorage", "SliderDefense" };
 			for (int i = 0; i < sliders.Length; i++)
 			{
 				Slider slider = editor.BaseValueSliders[i];
 				slider.name = sliders[i];
 				slider.maxValue = 8f;
+				slider.value = 4f;
 				Make.Go(slider.transform, "Label", typeof(TextMeshProUGUI));
 				Make.On(slider, editor, "OnSliderValueChange", sliders[i]);
 			}

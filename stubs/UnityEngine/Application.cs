@@ -14,10 +14,6 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public delegate void LogCallback(string _condition, string _stackTrace, LogType _type);
-
-		public static event LogCallback logMessageReceived;
-
 		public static string persistentDataPath { get; set; } = DefaultDataPath();
 		public static string bundleIdentifier { get { return "com.lorvivio.torvatec"; } }
 
@@ -28,11 +24,6 @@ namespace UnityEngine
 		public static void CaptureScreenshot(string _filename)
 		{
 			File.WriteAllBytes(_filename, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
-		}
-
-		internal static void RaiseLog(string _condition, string _stackTrace, LogType _type)
-		{
-			if (logMessageReceived != null) { logMessageReceived(_condition, _stackTrace, _type); }
 		}
 	}
 

@@ -55,10 +55,7 @@ namespace UnityEngine
 
 	public class Shader : Object
 	{
-		private static readonly Dictionary<string, Color> s_GlobalColors = new Dictionary<string, Color>();
-
-		public static void SetGlobalColor(string _name, Color _value) { s_GlobalColors[_name] = _value; }
-		public static Color GetGlobalColor(string _name) { Color c; return s_GlobalColors.TryGetValue(_name, out c) ? c : Color.clear; }
+		public static void SetGlobalColor(string _name, Color _value) { }
 	}
 
 	public class Material : Object

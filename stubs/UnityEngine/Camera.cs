@@ -4,8 +4,7 @@ namespace UnityEngine
 	public sealed class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
+		private const float NEAR_CLIP_PLANE = 0.3f;
 
 		public static Camera main
 		{
@@ -39,7 +38,7 @@ namespace UnityEngine
 			return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
 		}
 
-		public Vector3 ViewportToWorldPoint(Vector3 _p)
+		private Vector3 ViewportToWorldPoint(Vector3 _p)
 		{
 			float h = _p.z * TanHalf;
 			Vector3 local = new Vector3((_p.x - 0.5f) * 2f * h * aspect, (_p.y - 0.5f) * 2f * h, _p.z);
@@ -53,8 +52,8 @@ namespace UnityEngine
 
 		public Ray ScreenPointToRay(Vector3 _p)
 		{
-			Vector3 near = ScreenToWorldPoint(new Vector3(_p.x, _p.y, nearClipPlane));
-			Vector3 far = ScreenToWorldPoint(new Vector3(_p.x, _p.y, nearClipPlane + 1f));
+			Vector3 near = ScreenToWorldPoint(new Vector3(_p.x, _p.y, NEAR_CLIP_PLANE));
+			Vector3 far = ScreenToWorldPoint(new Vector3(_p.x, _p.y, NEAR_CLIP_PLANE + 1f));
 			return new Ray(near, far - near);
 		}
 	}

@@ -6,7 +6,6 @@ namespace UnityEngine
 		public float alpha = 1f;
 		public bool interactable = true;
 		public bool blocksRaycasts = true;
-		public bool ignoreParentGroups;
 
 		internal static bool Allows(GameObject _go, bool _raycast)
 		{
@@ -16,7 +15,6 @@ namespace UnityEngine
 				{
 					if (!g.enabled) { continue; }
 					if (!(_raycast ? g.blocksRaycasts : g.interactable)) { return false; }
-					if (g.ignoreParentGroups) { return true; }
 				}
 			}
 			return true;

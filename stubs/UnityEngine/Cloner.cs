@@ -12,20 +12,11 @@ namespace UnityEngine
 	{
 		private const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-		internal static Object Instantiate(Object _original, Transform _parent, bool _worldPositionStays, Vector3? _position, Quaternion? _rotation)
+		internal static Object Instantiate(Object _original, Transform _parent, bool _worldPositionStays)
 		{
-			if (_original == null) { throw new ArgumentException("The Object you want to instantiate is null."); }
-			GameObject source = _original as GameObject;
-			if (source == null && _original is Component) { source = ((Component)_original).gameObject; }
+			GameObject source = _original is Component ? ((Component)_original).gameObject : _original as GameObject;
+			if (source == null) { throw new ArgumentException("Instantiate takes a GameObject or a Component."); }
 			var map = new Dictionary<Object, Object>();
-			if (source == null)
-			{
-				Object copy = (Object)Activator.CreateInstance(_original.GetType(), true);
-				map[_original] = copy;
-				CopyFields(_original, copy, map);
-				copy.name = _original.name + "(Clone)";
-				return copy;
-			}
 			var pairs = new List<KeyValuePair<Component, Component>>();
 			GameObject clone = CloneTree(source, null, map, pairs);
 			foreach (var pair in pairs) { CopyFields(pair.Key, pair.Value, map); }
@@ -34,7 +25,7 @@ namespace UnityEngine
 			if (_parent != null)
 			{
 				t.SetParentRaw(_parent);
-				if (_worldPositionStays && !_position.HasValue)
+				if (_worldPositionStays)
 				{
 					t.position = source.transform.position;
 					t.rotation = source.transform.rotation;
@@ -46,8 +37,6 @@ namespace UnityEngine
 				t.localPosition = source.transform.position;
 				t.localRotation = source.transform.rotation;
 			}
-			if (_position.HasValue) { t.position = _position.Value; }
-			if (_rotation.HasValue) { t.rotation = _rotation.Value; }
 			clone.Refresh();
 			return map[_original];
 		}
@@ -57,7 +46,6 @@ namespace UnityEngine
 			var go = new GameObject(_source.name);
 			if (_parent == null) { go.m_Asset = true; } else { go.transform.SetParentRaw(_parent.transform); }
 			go.tag = _source.tag;
-			go.layer = _source.layer;
 			go.m_ActiveSelf = _source.m_ActiveSelf;
 			_map[_source] = go;
 			foreach (Component c in _source.m_Components)

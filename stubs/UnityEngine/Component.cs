@@ -12,13 +12,11 @@ namespace UnityEngine
 		public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
 		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 
-		public bool CompareTag(string _tag) { return m_GameObject.CompareTag(_tag); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 		public Component GetComponent(Type _type) { return m_GameObject.GetComponent(_type); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool _includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(_includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool _includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(_includeInactive); }
-		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
 
 		public void SendMessageUpwards(string _methodName, object _value = null, SendMessageOptions _options = SendMessageOptions.RequireReceiver)
 		{

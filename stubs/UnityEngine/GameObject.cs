@@ -15,8 +15,6 @@ namespace UnityEngine
 		internal bool m_Asset;
 		private string m_Tag = "Untagged";
 
-		public int layer;
-
 		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string _name, params Type[] _components)
@@ -37,8 +35,6 @@ namespace UnityEngine
 		public bool activeInHierarchy { get { return m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.activeInHierarchy); } }
 		internal bool IsAsset { get { return m_Transform.root.gameObject.m_Asset; } }
 		internal bool IsLive { get { return !m_Destroyed && activeInHierarchy && !IsAsset; } }
-
-		public bool CompareTag(string _tag) { return m_Tag == _tag; }
 
 		#endregion
 
@@ -130,17 +126,6 @@ namespace UnityEngine
 			var list = new List<T>();
 			Collect(this, list, _includeInactive, false);
 			return list.ToArray();
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-			{
-				if (!t.gameObject.activeInHierarchy) { continue; }
-				object c = t.gameObject.GetComponent(typeof(T));
-				if (c != null) { return (T)c; }
-			}
-			return default(T);
 		}
 
 		private static void Collect<T>(GameObject _go, List<T> _list, bool _includeInactive, bool _selfOnly)

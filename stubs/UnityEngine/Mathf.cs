@@ -9,7 +9,6 @@ namespace UnityEngine
 		public const float Infinity = float.PositiveInfinity;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
-		public const float Epsilon = float.Epsilon;
 
 		public static float Abs(float _v) { return Math.Abs(_v); }
 		public static int Abs(int _v) { return Math.Abs(_v); }
@@ -22,15 +21,10 @@ namespace UnityEngine
 		public static float Clamp01(float _v) { return Clamp(_v, 0, 1); }
 		public static float Round(float _v) { return (float)Math.Round(_v, MidpointRounding.ToEven); }
 		public static int RoundToInt(float _v) { return (int)Math.Round(_v, MidpointRounding.ToEven); }
-		public static int FloorToInt(float _v) { return (int)Math.Floor(_v); }
-		public static int CeilToInt(float _v) { return (int)Math.Ceiling(_v); }
 		public static float Sqrt(float _v) { return (float)Math.Sqrt(_v); }
 		public static float Sin(float _v) { return (float)Math.Sin(_v); }
 		public static float Cos(float _v) { return (float)Math.Cos(_v); }
 		public static float Tan(float _v) { return (float)Math.Tan(_v); }
-		public static float Atan2(float _y, float _x) { return (float)Math.Atan2(_y, _x); }
-		public static float Lerp(float _a, float _b, float _t) { return _a + (_b - _a) * Clamp01(_t); }
-		public static bool Approximately(float _a, float _b) { return Math.Abs(_a - _b) < Math.Max(1e-6f * Math.Max(Math.Abs(_a), Math.Abs(_b)), 1e-6f); }
 
 		public static float SmoothDamp(float _current, float _target, ref float _velocity, float _smoothTime)
 		{
@@ -56,8 +50,6 @@ namespace UnityEngine
 		private static System.Random s_Random = new System.Random();
 
 		public static void InitState(int _seed) { s_Random = new System.Random(_seed); }
-
-		public static float value { get { return (float)s_Random.NextDouble(); } }
 
 		public static float Range(float _min, float _max) { return _min + (float)s_Random.NextDouble() * (_max - _min); }
 

@@ -43,10 +43,6 @@ namespace UnityEngine
 			s_DestroyQueue.Add(new KeyValuePair<Object, float>(_obj, _delay > 0 ? Time.time + _delay : float.MinValue));
 		}
 
-		public static void DestroyImmediate(Object _obj) { if (!IsNull(_obj)) { _obj.DestroyNow(); } }
-
-		public static void DontDestroyOnLoad(Object _obj) { }
-
 		internal virtual void DestroyNow() { m_Destroyed = true; }
 
 		internal static void ProcessDestroyQueue()
@@ -66,49 +62,26 @@ namespace UnityEngine
 
 		#region Instantiate and find
 
-		public static T Instantiate<T>(T _original) where T : Object { return (T)Cloner.Instantiate(_original, null, false, null, null); }
+		public static T Instantiate<T>(T _original) where T : Object { return (T)Cloner.Instantiate(_original, null, false); }
 
-		public static T Instantiate<T>(T _original, Transform _parent) where T : Object { return (T)Cloner.Instantiate(_original, _parent, false, null, null); }
+		public static T Instantiate<T>(T _original, Transform _parent) where T : Object { return (T)Cloner.Instantiate(_original, _parent, false); }
 
 		public static T Instantiate<T>(T _original, Transform _parent, bool _worldPositionStays) where T : Object
 		{
-			return (T)Cloner.Instantiate(_original, _parent, _worldPositionStays, null, null);
-		}
-
-		public static T Instantiate<T>(T _original, Vector3 _position, Quaternion _rotation) where T : Object
-		{
-			return (T)Cloner.Instantiate(_original, null, true, _position, _rotation);
-		}
-
-		public static T Instantiate<T>(T _original, Vector3 _position, Quaternion _rotation, Transform _parent) where T : Object
-		{
-			return (T)Cloner.Instantiate(_original, _parent, true, _position, _rotation);
+			return (T)Cloner.Instantiate(_original, _parent, _worldPositionStays);
 		}
 
 		public static T FindObjectOfType<T>() where T : Object
 		{
-			foreach (Object o in FindAll(typeof(T))) { return (T)o; }
-			return null;
-		}
-
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			var list = new List<T>();
-			foreach (Object o in FindAll(typeof(T))) { list.Add((T)o); }
-			return list.ToArray();
-		}
-
-		private static IEnumerable<Object> FindAll(Type _type)
-		{
-			foreach (GameObject go in GameObject.s_All.ToArray())
+			foreach (GameObject go in GameObject.s_All)
 			{
-				if (go.m_Destroyed || !go.activeInHierarchy || go.IsAsset) { continue; }
-				if (_type.IsInstanceOfType(go)) { yield return go; }
-				foreach (Component c in go.m_Components.ToArray())
+				if (!go.IsLive) { continue; }
+				foreach (Component c in go.m_Components)
 				{
-					if (_type.IsInstanceOfType(c) && !c.m_Destroyed) { yield return c; }
+					if (c is T && !c.m_Destroyed) { return (T)(Object)c; }
 				}
 			}
+			return null;
 		}
 
 		#endregion

@@ -14,7 +14,7 @@ namespace UnityEngine
 
 		public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
 
-		public static Quaternion AngleAxis(float _angle, Vector3 _axis)
+		internal static Quaternion AngleAxis(float _angle, Vector3 _axis)
 		{
 			Vector3 n = _axis.normalized;
 			double h = _angle * Mathf.Deg2Rad * 0.5;
@@ -93,27 +93,15 @@ namespace UnityEngine
 
 		public static Quaternion LookRotation(Vector3 _forward) { return LookRotation(_forward, Vector3.up); }
 
-		public static Quaternion Inverse(Quaternion _q) { return new Quaternion(-_q.x, -_q.y, -_q.z, _q.w); }
+		internal static Quaternion Inverse(Quaternion _q) { return new Quaternion(-_q.x, -_q.y, -_q.z, _q.w); }
 
-		public static float Dot(Quaternion _a, Quaternion _b) { return _a.x * _b.x + _a.y * _b.y + _a.z * _b.z + _a.w * _b.w; }
+		internal static float Dot(Quaternion _a, Quaternion _b) { return _a.x * _b.x + _a.y * _b.y + _a.z * _b.z + _a.w * _b.w; }
 
 		public static Quaternion Lerp(Quaternion _a, Quaternion _b, float _t)
 		{
 			_t = Mathf.Clamp01(_t);
 			float sign = Dot(_a, _b) < 0 ? -1 : 1;
 			return new Quaternion(_a.x + (sign * _b.x - _a.x) * _t, _a.y + (sign * _b.y - _a.y) * _t, _a.z + (sign * _b.z - _a.z) * _t, _a.w + (sign * _b.w - _a.w) * _t).Normalized();
-		}
-
-		public static Quaternion Slerp(Quaternion _a, Quaternion _b, float _t)
-		{
-			_t = Mathf.Clamp01(_t);
-			float d = Dot(_a, _b);
-			if (d < 0) { d = -d; _b = new Quaternion(-_b.x, -_b.y, -_b.z, -_b.w); }
-			if (d > 0.9995f) { return Lerp(_a, _b, _t); }
-			double th = Math.Acos(d);
-			float sa = (float)(Math.Sin((1 - _t) * th) / Math.Sin(th));
-			float sb = (float)(Math.Sin(_t * th) / Math.Sin(th));
-			return new Quaternion(_a.x * sa + _b.x * sb, _a.y * sa + _b.y * sb, _a.z * sa + _b.z * sb, _a.w * sa + _b.w * sb);
 		}
 
 		private Quaternion Normalized()

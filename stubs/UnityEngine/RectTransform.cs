@@ -60,8 +60,8 @@ namespace UnityEngine
 		internal Rect ScreenRect()
 		{
 			Rect r = rect;
-			Vector3 a = TransformPoint(new Vector3(r.xMin, r.yMin, 0));
-			Vector3 b = TransformPoint(new Vector3(r.xMax, r.yMax, 0));
+			Vector3 a = TransformPoint(new Vector3(r.x, r.y, 0));
+			Vector3 b = TransformPoint(new Vector3(r.x + r.width, r.y + r.height, 0));
 			return new Rect(System.Math.Min(a.x, b.x), System.Math.Min(a.y, b.y), System.Math.Abs(b.x - a.x), System.Math.Abs(b.y - a.y));
 		}
 	}

@@ -1,6 +1,4 @@
 // Stand-in for Unity's UnityEngine engine: renderers, light, particle system and animator without any drawing.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
 	public class Renderer : Component
@@ -8,8 +6,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		private Material m_Material;
 		private bool m_Instanced;
-
-		public Material sharedMaterial { get { return m_Material; } set { m_Material = value; m_Instanced = false; } }
 
 		public Material material
 		{
@@ -33,20 +29,13 @@ namespace UnityEngine
 
 	public sealed class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
-
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	public sealed class Animator : Behaviour
 	{
-		private readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-		private readonly HashSet<string> m_Triggers = new HashSet<string>();
-
-		public void SetTrigger(string _name) { m_Triggers.Add(_name); }
-		public void ResetTrigger(string _name) { m_Triggers.Remove(_name); }
-		public void SetFloat(string _name, float _value) { m_Floats[_name] = _value; }
-		public float GetFloat(string _name) { float v; return m_Floats.TryGetValue(_name, out v) ? v : 0f; }
+		public void SetTrigger(string _name) { }
+		public void SetFloat(string _name, float _value) { }
 	}
 }

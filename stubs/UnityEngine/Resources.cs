@@ -28,7 +28,5 @@ namespace UnityEngine
 			}
 			return null;
 		}
-
-		public static Object Load(string _path) { return Load<Object>(_path); }
 	}
 }

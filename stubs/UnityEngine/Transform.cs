@@ -42,7 +42,7 @@ namespace UnityEngine
 		}
 
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
+		internal Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
@@ -53,7 +53,7 @@ namespace UnityEngine
 			return m_Parent == null ? q : m_Parent.TransformPoint(q);
 		}
 
-		public Vector3 InverseTransformPoint(Vector3 _p)
+		internal Vector3 InverseTransformPoint(Vector3 _p)
 		{
 			Vector3 q = m_Parent == null ? _p : m_Parent.InverseTransformPoint(_p);
 			q = Quaternion.Inverse(m_LocalRotation) * (q - localPosition);
@@ -62,12 +62,9 @@ namespace UnityEngine
 
 		private static float Div(float _a, float _b) { return Math.Abs(_b) < 1e-12f ? 0 : _a / _b; }
 
-		public Vector3 TransformDirection(Vector3 _d) { return rotation * _d; }
-		public Vector3 InverseTransformDirection(Vector3 _d) { return Quaternion.Inverse(rotation) * _d; }
-
 		public void Translate(Vector3 _translation, Space _relativeTo = Space.Self)
 		{
-			position += _relativeTo == Space.Self ? TransformDirection(_translation) : _translation;
+			position += _relativeTo == Space.Self ? rotation * _translation : _translation;
 		}
 
 		public void LookAt(Vector3 _worldPosition, Vector3 _worldUp)
@@ -86,8 +83,6 @@ namespace UnityEngine
 		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
 		public Transform root { get { Transform t = this; while (t.m_Parent != null) { t = t.m_Parent; } return t; } }
 		public int childCount { get { return m_Children.Count; } }
-
-		public Transform GetChild(int _index) { return m_Children[_index]; }
 
 		public void SetParent(Transform _parent) { SetParent(_parent, true); }
 
@@ -117,24 +112,6 @@ namespace UnityEngine
 				_parent.m_Children.Add(this);
 				gameObject.m_Asset = false;
 			}
-		}
-
-		public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
-
-		public void SetSiblingIndex(int _index)
-		{
-			if (m_Parent == null) { return; }
-			m_Parent.m_Children.Remove(this);
-			m_Parent.m_Children.Insert(Math.Max(0, Math.Min(_index, m_Parent.m_Children.Count)), this);
-		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-		public bool IsChildOf(Transform _parent)
-		{
-			for (Transform t = this; t != null; t = t.m_Parent) { if (t == _parent) { return true; } }
-			return false;
 		}
 
 		public Transform Find(string _path)

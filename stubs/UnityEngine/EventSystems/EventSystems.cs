@@ -20,7 +20,6 @@ namespace UnityEngine.EventSystems
 		public Vector2 pressPosition { get; set; }
 		public GameObject pointerDrag { get; set; }
 		public GameObject pointerPress { get; set; }
-		public int pointerId { get; set; }
 	}
 
 	public interface IEventSystemHandler { }

@@ -62,7 +62,6 @@ namespace UnityEngine.UI
 
 		public float minValue;
 		public float maxValue = 1f;
-		public bool wholeNumbers;
 		public SliderEvent onValueChanged = new SliderEvent();
 
 		public float value { get { return m_Value; } set { Set(value, true); } }
@@ -70,7 +69,6 @@ namespace UnityEngine.UI
 		public void Set(float _input, bool _sendCallback)
 		{
 			float v = Mathf.Clamp(_input, minValue, maxValue);
-			if (wholeNumbers) { v = Mathf.Round(v); }
 			if (v == m_Value) { return; }
 			m_Value = v;
 			if (_sendCallback) { onValueChanged.Invoke(v); }

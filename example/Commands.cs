@@ -39,6 +39,7 @@ namespace TorvaTec.Example
 				return !Finished;
 			}
 			string rest = args.Length > 1 ? _line.Trim().Substring(args[0].Length).Trim() : null;
+			Array.Resize(ref args, Math.Max(args.Length, 3));
 			try
 			{
 				switch (args[0])
@@ -46,25 +47,21 @@ namespace TorvaTec.Example
 					case "wait": Frames(Mathf.RoundToInt(Number(args[1]) / STEP)); break;
 					case "click": Click(Find(args[1])); break;
 					case "set": Set(Find(args[1]), rest.Substring(args[1].Length).Trim()); break;
-					case "tap": Tap(args.Length > 2 ? args[1] + "," + args[2] : args[1]); break;
+					case "tap": Tap(args[2] != null ? args[1] + "," + args[2] : args[1]); break;
 					case "drag": Drag(args[1], args[2]); break;
 					case "longtap": LongTap(args[1]); break;
 					case "swipe": Swipe(args[1] == "left" ? -1f : args[1] == "right" ? 1f : Fail<float>("swipe left or right")); break;
 					case "pinch": EasyTouch.RaisePinch(Center, Number(args[1])); Frames(1); break;
-					case "key": Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), args[1], true)); Frames(2); break;
+					case "key": Host.PressKey(Key(args[1])); Frames(2); break;
 					case "choose": SkywardFileBrowser.Choose(rest); Frames(1); break;
-					case "show": Console.Write(Show(args.Length > 1 ? args[1] : null)); break;
+					case "show": Console.Write(Show(args[1])); break;
 					case "quit": Quit(); break;
 					default: Fail<bool>("unknown command " + args[0]); break;
 				}
 			}
-			catch (ArgumentException e)
+			catch (CommandException e)
 			{
 				Console.WriteLine("error: " + e.Message);
-			}
-			catch (IndexOutOfRangeException)
-			{
-				Console.WriteLine("error: missing argument in: " + _line.Trim());
 			}
 			catch (Exception e)
 			{
@@ -140,7 +137,8 @@ namespace TorvaTec.Example
 			}
 			else if (control is Toggle)
 			{
-				((Toggle)control).isOn = bool.Parse(_value);
+				bool on;
+				((Toggle)control).isOn = bool.TryParse(_value, out on) ? on : Fail<bool>("no true or false: " + _value);
 			}
 			else if (control is InputField)
 			{
@@ -191,9 +189,9 @@ namespace TorvaTec.Example
 		// from a UI element: pointer and drag events to it; else a finger moving over the world
 		private static void Drag(string _from, string _to)
 		{
-			GameObject ui, target;
+			GameObject ui;
 			Vector2 from = Point(_from, out ui);
-			Vector2 to = Point(_to, out target);
+			Vector2 to = Point(_to, out _);
 			PointerEventData data = Pointer(ui, from);
 			Send<IPointerDownHandler>(ui, data, (_h, _d) => _h.OnPointerDown(_d));
 			if (ui == null)
@@ -268,6 +266,10 @@ namespace TorvaTec.Example
 		// PATH: the objects' names from a scene root, joined by '/'; NAME[i] is the i-th of the same name
 		public static GameObject Find(string _path)
 		{
+			if (_path == null)
+			{
+				Fail<bool>("a PATH is missing");
+			}
 			Transform found = null;
 			foreach (string part in _path.Trim('/').Split('/'))
 			{
@@ -306,6 +308,10 @@ namespace TorvaTec.Example
 		private static Vector2 Point(string _at, out GameObject _ui)
 		{
 			_ui = null;
+			if (_at == null)
+			{
+				Fail<bool>("a PATH or X,Y is missing");
+			}
 			string[] xy = _at.Split(',');
 			if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x))
 			{
@@ -335,12 +341,24 @@ namespace TorvaTec.Example
 
 		private static float Number(string _text)
 		{
-			return float.Parse(_text, NumberStyles.Float, CultureInfo.InvariantCulture);
+			float number;
+			return float.TryParse(_text, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? number : Fail<float>("no number " + _text);
+		}
+
+		private static KeyCode Key(string _name)
+		{
+			KeyCode key;
+			return Enum.TryParse(_name, true, out key) ? key : Fail<KeyCode>("no key " + _name);
 		}
 
 		private static T Fail<T>(string _message)
 		{
-			throw new ArgumentException(_message);
+			throw new CommandException(_message);
+		}
+
+		private class CommandException : Exception
+		{
+			public CommandException(string _message) : base(_message) { }
 		}
 
 		#endregion
@@ -392,6 +410,11 @@ namespace TorvaTec.Example
 			if (control != null && (!control.IsInteractable() || !control.enabled))
 			{
 				_text.Append(" (not interactable)");
+			}
+			CanvasGroup group = _t.GetComponent<CanvasGroup>();
+			if (group != null && group.alpha < 0.01f)
+			{
+				_text.Append(" (transparent)");
 			}
 			_text.AppendLine();
 			foreach (Transform child in _t)

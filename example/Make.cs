@@ -35,7 +35,7 @@ namespace TorvaTec.Example
 						foreach (FieldInfo field in type.GetFields(FIELDS))
 						{
 							Type fieldType = field.FieldType;
-							if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || field.IsNotSerialized || field.GetValue(behaviour) != null)
+							if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false) || field.GetValue(behaviour) != null)
 							{
 								continue;
 							}
@@ -74,22 +74,18 @@ namespace TorvaTec.Example
 			return go;
 		}
 
+		// the component T of _go (added if missing) with its serialized fields filled; _counts: field name,
+		// count pairs: an array field gets that many elements (none if not given), a single field given 0 none
 		public static T Add<T>(GameObject _go, params object[] _counts) where T : Component
 		{
-			return Fill(_go.GetComponent<T>() ?? _go.AddComponent<T>(), _counts);
-		}
-
-		// _counts: field name, count pairs: an array field gets that many elements (none if not given),
-		// a single field given 0 is left out
-		public static T Fill<T>(T _component, params object[] _counts) where T : Component
-		{
+			T component = _go.GetComponent<T>() ?? _go.AddComponent<T>();
 			var counts = new Dictionary<string, int>();
 			for (int i = 0; i + 1 < _counts.Length; i += 2)
 			{
 				counts[(string)_counts[i]] = (int)_counts[i + 1];
 			}
-			FillFields(_component, counts);
-			return _component;
+			FillFields(component, counts);
+			return component;
 		}
 
 		private static void FillFields(Component _component, Dictionary<string, int> _counts)
@@ -237,7 +233,7 @@ namespace TorvaTec.Example
 		public void Run()
 		{
 			MethodInfo method = Target.GetType().GetMethod(Method, BindingFlags.Instance | BindingFlags.Public);
-			method.Invoke(Target, method.GetParameters().Length == 0 ? null : new object[] { Argument });
+			method.Invoke(Target, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : new object[] { Argument }, null);
 		}
 
 		public void Run(bool _value) { Run(); }

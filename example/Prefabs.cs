@@ -59,7 +59,9 @@ namespace TorvaTec.Example
 		{
 			GameObject city = Make.Root("City");
 			city.AddComponent<SphereCollider>().radius = NodeConnectionHandler.CITY_RADIUS;
-			Make.Add<City>(city, "ExplosionLightnings", 3, "NodeUI", 0);
+			City node = Make.Add<City>(city, "ExplosionLightnings", 3, "NodeUI", 0);
+			Make.Add<NeutralNodeCrackAnimationController>(node.CityVisuals.NeutralStateObject);
+			Make.Go(node.ExplosionEffect.Explosion.transform, "Flash", typeof(DisableAfterRender));
 			_objects.NodePool.AddPrefab(city);
 
 			GameObject barrier = Make.Root("Barrier");
@@ -70,20 +72,21 @@ namespace TorvaTec.Example
 
 			GameObject cityBase = Make.Root("Base");
 			cityBase.AddComponent<Animator>();
-			NodeAnimationController node = Make.Add<NodeAnimationController>(cityBase, "NodeWings", 2);
-			node.LandingDuration = 2f;
-			node.FlyToDuration = 2f;
-			node.Thrusters.AddComponent<ParticleSystem>();
-			Make.Move(Make.Go(cityBase.transform, "node_rotation").transform, node.NodeWings);
-			foreach (GameObject upgrade in new[] { node.AttackUpgrade, node.ProductionUpgrade, node.ShieldUpgrade, node.StorageUpgrade })
+			NodeAnimationController animation = Make.Add<NodeAnimationController>(cityBase, "NodeWings", 2);
+			animation.LandingDuration = 2f;
+			animation.FlyToDuration = 2f;
+			animation.Thrusters.AddComponent<ParticleSystem>();
+			Make.Move(Make.Go(cityBase.transform, "node_rotation").transform, animation.NodeWings);
+			foreach (GameObject upgrade in new[] { animation.AttackUpgrade, animation.ProductionUpgrade, animation.ShieldUpgrade, animation.StorageUpgrade })
 			{
 				upgrade.AddComponent<MeshRenderer>();
-				upgrade.transform.SetParent(node.AllUpgrades.transform, false);
+				upgrade.transform.SetParent(animation.AllUpgrades.transform, false);
 			}
 			_objects.NodePool.AddPrefab(cityBase);
 
 			GameObject cityUi = Make.Root("CityUI");
 			cityUi.AddComponent<RectTransform>();
+			cityUi.AddComponent<Billboard>();
 			NodeUI ui = Make.Add<NodeUI>(cityUi, "Portions", 4);
 			ui.PieChartObject.AddComponent<CanvasGroup>();
 			ui.SelectionConnect.AddComponent<Image>();

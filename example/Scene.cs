@@ -56,10 +56,10 @@ namespace TorvaTec.Example
 			GameObject game = Make.Root("Game");
 			game.AddComponent<Game>().DifficultyNames = new[] { "Easy", "Normal", "Hard", "Very Hard", "Insane" };
 
-			GameObject ui = Ui.Build();
+			GameObject[] roots = { cameraRoot, graphics, Manager<GachaManager>(), Manager<SaveGameManager>(), Manager<InAppPurchasesManager>(), objects,
+				Manager<StoryManager>(), Manager<AudioSystem>(), Manager<SpriteManager>(), detector, Ui.Build(), game };
 			Make.Serialize();
-			Host.AddToScene(cameraRoot, graphics, Manager<GachaManager>(), Manager<SaveGameManager>(), Manager<InAppPurchasesManager>(), objects,
-				Manager<StoryManager>(), Manager<AudioSystem>(), Manager<SpriteManager>(), detector, ui, game);
+			Host.AddToScene(roots);
 
 			ObscuredCheatingDetector.StartDetection(Game.Instance.OnCheatDetected);
 		}

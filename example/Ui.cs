@@ -50,6 +50,7 @@ namespace TorvaTec.Example
 			Dialog(ui.DialogPanel.transform);
 			Make.Button(ui.IntroPanel.transform, "Next", Make.Add<IntroPanel>(ui.IntroPanel.gameObject), "OnNextButton");
 			Make.Button(ui.DeveloperTransmissionPanel.transform, "Ok", Make.Add<DeveloperTransmissionPanel>(ui.DeveloperTransmissionPanel.gameObject), "OnOkButton");
+			ui.DeveloperTransmissionPanel.gameObject.AddComponent<PanelImport>().Prefab = SignalBars();
 			return root;
 		}
 
@@ -106,7 +107,9 @@ namespace TorvaTec.Example
 			Make.Move(toolTip.Panel, toolTip.Text);
 			toolTip.Panel.gameObject.SetActive(false);
 
+			// the gear's cards, shown over the gear selection, the shop's rewards and the lose panel
 			GearCardToolTip cards = selection.GearCardToolTip;
+			cards.transform.SetParent(_panel.parent, false);
 			cards.gameObject.AddComponent<CanvasGroup>();
 			for (int i = 0; i < cards.Cards.Length; i++)
 			{
@@ -122,6 +125,7 @@ namespace TorvaTec.Example
 			PlayingPanel playing = Make.Add<PlayingPanel>(_panel.gameObject, "CardInfoPanels", 3, "AiCards", 3, "PlayCardHandlerList", 3, "CoolDownOverlayList", 3);
 			StatusBar(_panel);
 			Make.Button(_panel, "Pause", playing, "TogglePause");
+			_panel.gameObject.AddComponent<TiltUI>().UIRoot = (RectTransform)_panel;
 			Make.Move(playing.LeftHanded.transform, playing.GearPanelLeftHanded);
 			Make.Move(playing.RightHanded.transform, playing.GearPanelRightHanded);
 			foreach (GearPlayingPanel gear in new[] { playing.GearPanelLeftHanded, playing.GearPanelRightHanded })
@@ -180,6 +184,8 @@ namespace TorvaTec.Example
 				node.GetComponent<RectTransform>().anchoredPosition = new Vector2(-400f + i * 160f, 800f);
 				Make.Go(node.transform, "Collider", typeof(SphereCollider)).GetComponent<SphereCollider>().radius = 1.5f;
 			}
+			GameObject preview = Make.Add<BarrierAnimationController>(Make.Go(editor.Nodes.transform.Find("Barrier"), "Preview")).gameObject;
+			preview.AddComponent<barrier_test_script>().barrierReference = preview;
 
 			Make.Move(editor.NameInput.transform, editor.InputField, editor.ChangeNameButton, editor.LevelNameLabel);
 			Make.Go(editor.ChangeNameButton.transform, "Label", typeof(TextMeshProUGUI));
@@ -298,6 +304,18 @@ namespace TorvaTec.Example
 				navigation.ActiveButtons[i] = button.GetComponent<Button>();
 				navigation.ButtonVisuals[i] = button.GetComponent<Image>();
 			}
+		}
+
+		// the developer transmission's animated signal, imported into its panel
+		private static GameObject SignalBars()
+		{
+			GameObject bars = Make.Root("SignalBars");
+			bars.AddComponent<RectTransform>();
+			for (int i = 0; i < 3; i++)
+			{
+				Make.Go(bars.transform, "Bar" + i, typeof(Image), typeof(AnimateBar));
+			}
+			return bars;
 		}
 
 		private static GameObject Moving(Transform _parent, string _name)

@@ -136,7 +136,7 @@ namespace TorvaTec.UI
 			{
 				{"level", Game.Instance.PlanetData.StoryName},
 				{"gear", gearId},
-				{"difficulty", Difficulty},
+				{"difficulty", Game.Instance.Difficulty},
 				{"medals", Game.Instance.Player.PersistentData.NumStarsEarned},
 			};
 

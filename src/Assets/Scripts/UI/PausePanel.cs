@@ -22,6 +22,11 @@ namespace TorvaTec.UI
 
 		public static void Button_Resume()
 		{
+			if (Game.Instance.Playfield.GameStatus != Playfield.GAMESTATUS_PLAYING)
+			{
+				return;
+			}
+
 			MasterAudio.PlaySoundAndForget("ui_button");
 			Game.Instance.GameFsm.SetState(Game.Instance.GameFsm.GetLastState());
 		}

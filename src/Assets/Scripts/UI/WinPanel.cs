@@ -12,9 +12,7 @@ namespace TorvaTec.UI
 	{
 		public Image[] Stars;
 		public TextMeshProUGUI Difficulty;
-		public GameObject CoinReward;
 		public TextMeshProUGUI CoinRewardText;
-		public GameObject GearReward;
 		public TextMeshProUGUI GearRewardText;
 
 		#region Private Member
@@ -51,7 +49,7 @@ namespace TorvaTec.UI
 
 			Difficulty.text = "Difficulty won: " + Game.Instance.GetDifficultyText(Game.Instance.Difficulty);
 
-			CoinReward.SetActive(RewardedCoins > 0);
+			CoinRewardText.gameObject.SetActive(RewardedCoins > 0);
 			CoinRewardText.text = "+" + RewardedCoins;
 
 			int gearDraws = 0;
@@ -60,7 +58,7 @@ namespace TorvaTec.UI
 				gearDraws += draws.Value;
 			}
 
-			GearReward.SetActive(gearDraws > 0);
+			GearRewardText.gameObject.SetActive(gearDraws > 0);
 			GearRewardText.text = gearDraws + " gear to open in the shop";
 		}
 

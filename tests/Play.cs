@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using TorvaTec.Example;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TorvaTec.Tests
+{
+	// Plays the game through the example's scene and commands, from a fresh scene and save folder,
+	// with src/ as working directory.
+	public abstract class Play
+	{
+		protected readonly string m_saveFolder;
+
+		protected Play()
+		{
+			string dir = AppContext.BaseDirectory;
+			while (!File.Exists(Path.Combine(dir, "TorvaTec.sln")))
+			{
+				dir = Path.GetDirectoryName(dir);
+			}
+			Directory.SetCurrentDirectory(Path.Combine(dir, "src"));
+			m_saveFolder = Path.Combine(Path.GetTempPath(), "TorvaTecTest", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(m_saveFolder);
+		}
+
+		protected void Start(bool _debug = true)
+		{
+			Scene.Build(m_saveFolder, _debug);
+		}
+
+		protected void Run(params string[] _lines)
+		{
+			foreach (string line in _lines)
+			{
+				Commands.Run(line);
+			}
+		}
+	}
+}

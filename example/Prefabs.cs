@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using TMPro;
 using TorvaTec.UI;
 using UnityEngine;
@@ -174,7 +175,7 @@ namespace TorvaTec.Example
 			{
 				GameObject category = panel.GearCategories[i];
 				category.AddComponent<CanvasGroup>();
-				category.AddComponent<IconWobble>();
+				typeof(IconWobble).GetField("m_wobbleDuration", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(category.AddComponent<IconWobble>(), 0.5f);
 				panel.CategoryLocks[i].AddComponent<CanvasGroup>();
 				Make.Move(category.transform, panel.CategoryLocks[i], panel.GearCatergoryIcon[i], panel.GearCategoryCounter[i]);
 				Toggle toggle = Make.Control<Toggle>(category.transform);

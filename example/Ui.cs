@@ -85,6 +85,7 @@ namespace TorvaTec.Example
 		{
 			PlanetSelectionPanel selection = Make.Add<PlanetSelectionPanel>(_panel.gameObject, "Cards", 10, "CardCount", 10, "CardIcon", 10, "CardFrame", 10);
 			Transform galaxies = selection.GalaxySelection.transform;
+			galaxies.rectTransform().anchoredPosition = new Vector2(0f, 800f);
 			_transitions.PlanetSelectionScrollList = galaxies.gameObject.AddComponent<ElementMoveTransition>().gameObject;
 			Make.Move(galaxies, selection.GalaxyScrollRect, selection.SystemArrowLeft, selection.SystemArrowRight);
 

@@ -307,13 +307,13 @@ namespace TorvaTec.UI
         case "SliderProduction":
         m_currentNode.Data.OrigProdSpeed = 
           ObjectManager.Instance.StandardNodeData.ProdSpeed / Mathf.Max((this.BaseValueSliders[0].value / 4.0f), 0.1f);
-        BaseValueSliders[0].GetComponentInChildren<TextMeshProUGUI>().text =
+        BaseValueSliders[0].GetComponentInChildren<TextMeshProUGUI>(true).text =
           "PRD:" + (int)Math.Round(ObjectManager.Instance.StandardNodeData.ProdSpeed / m_currentNode.Data.OrigProdSpeed * 100.0f) + "%";
         break;
         case "SliderAttack":
         m_currentNode.Data.OrigAttack =
           Mathf.Max((this.BaseValueSliders[1].value  / 4.0f), 0.1f) * ObjectManager.Instance.StandardNodeData.Attack;
-        BaseValueSliders[1].GetComponentInChildren<TextMeshProUGUI>().text = 
+        BaseValueSliders[1].GetComponentInChildren<TextMeshProUGUI>(true).text = 
           "ATK:" + (int)Math.Round(m_currentNode.Data.OrigAttack / ObjectManager.Instance.StandardNodeData.Attack * 100.0f) + "%";
         break;
         case "SliderSpeed":
@@ -321,18 +321,18 @@ namespace TorvaTec.UI
           ObjectManager.Instance.StandardNodeData.LineSpeed * Mathf.Max((this.BaseValueSliders[2].value / 4.0f), 0.1f);
         m_currentNode.Data.OrigSendSpeed =
           ObjectManager.Instance.StandardNodeData.SendSpeed / Mathf.Max((this.BaseValueSliders[2].value / 4.0f), 0.1f);
-        BaseValueSliders[2].GetComponentInChildren<TextMeshProUGUI>().text = 
+        BaseValueSliders[2].GetComponentInChildren<TextMeshProUGUI>(true).text = 
           "SPD:" + (int)Math.Round(m_currentNode.Data.OrigLineSpeed / ObjectManager.Instance.StandardNodeData.LineSpeed * 100.0f) + "%";
         break;
         case "SliderStorage":
         m_currentNode.Data.OrigSpace =  (int)(ObjectManager.Instance.StandardNodeData.Space * Mathf.Max((this.BaseValueSliders[3].value / 4.0f), 0.1f));
-        BaseValueSliders[3].GetComponentInChildren<TextMeshProUGUI>().text = 
+        BaseValueSliders[3].GetComponentInChildren<TextMeshProUGUI>(true).text = 
           "STG:" + (int)Math.Round(((float)m_currentNode.Data.OrigSpace / (float)ObjectManager.Instance.StandardNodeData.Space) * 100.0f) + "%";
         break;
         case "SliderDefense":
         m_currentNode.Data.OrigDefense = 
           ObjectManager.Instance.StandardNodeData.Defense * Mathf.Max((this.BaseValueSliders[4].value / 4.0f), 0.1f);
-        BaseValueSliders[4].GetComponentInChildren<TextMeshProUGUI>().text = 
+        BaseValueSliders[4].GetComponentInChildren<TextMeshProUGUI>(true).text = 
           "DEF:" + (int)Math.Round(m_currentNode.Data.OrigDefense / ObjectManager.Instance.StandardNodeData.Defense * 100.0f) + "%";
         break;
       }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using TorvaTec.Example;
 using Xunit;
 
@@ -15,14 +16,14 @@ namespace TorvaTec.Tests
 
 		protected Play()
 		{
-			string dir = AppContext.BaseDirectory;
-			while (!File.Exists(Path.Combine(dir, "TorvaTec.sln")))
-			{
-				dir = Path.GetDirectoryName(dir);
-			}
-			Directory.SetCurrentDirectory(Path.Combine(dir, "src"));
+			Directory.SetCurrentDirectory(Path.Combine(TestsFolder(), "..", "src"));
 			m_saveFolder = Path.Combine(Path.GetTempPath(), "TorvaTecTest", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(m_saveFolder);
+		}
+
+		private static string TestsFolder([CallerFilePath] string _file = "")
+		{
+			return Path.GetDirectoryName(_file);
 		}
 
 		protected void Start(bool _debug = true)

@@ -1,0 +1,136 @@
+using System.Linq;
+using TorvaTec.UI;
+using UnityEngine;
+using Xunit;
+
+namespace TorvaTec.Tests
+{
+	public class MapTests : Screens
+	{
+		private const string GALAXIES = MAP + "GalaxySelection/GalaxyScrollRect/List/GalaxyItem(Clone)";
+
+		private static PlanetSelectionPanel Map
+		{
+			get { return GameUI.Instance.PlanetSelectionPanel.GetComponent<PlanetSelectionPanel>(); }
+		}
+
+		[Fact]
+		public void J5_PlanetMapGalaxiesSystemsLocksAndShopBar()
+		{
+			ToMainMenu();
+			Run("click GameUI/MainMenuPanel/BottomNavigation/Start", "wait 1");
+			Assert.Equal("0/28", Map.StarsLabel.text);
+			Assert.Equal(0f, Map.ShopBar.alpha);
+			Assert.True(Active(GALAXIES + "[0]/Buttons1/Lock1"));
+			Run("click " + GALAXIES + "[0]/Buttons1", "wait 0.5");
+			Assert.Equal("Collect <sprite=0> 4 to unlock that system!", Map.ToolTip.Text.text);
+			Assert.True(Active(PLANETS + "1/Lock"));
+			Run("click " + MAP_NAV + "0", "wait 1");
+
+			Cheat("CheatStars", "CheatCurrency");
+			Run("click GameUI/MainMenuPanel/BottomNavigation/Start", "wait 0.5");
+			Assert.True(Active(PLANETS + "1/Lock"));
+			Assert.True(Active(GALAXIES + "[0]/Buttons1/Lock1"));
+			Assert.True(Active(GALAXIES + "[1]/Buttons0/Lock0"));
+			Run("wait 12");
+			EndDialog();
+			Assert.True(Active(GALAXIES + "[1]/Buttons1/Lock1"));
+			Assert.False(Active(GALAXIES + "[1]/Buttons0/Lock0"));
+			Assert.False(Active(GALAXIES + "[0]/Buttons1/Lock1"));
+			Assert.Equal(1, Map.ActiveGalaxy);
+			Assert.Equal("10/28", Map.StarsLabel.text);
+			Assert.Equal("50", Map.CurrencyLabel.text);
+			Assert.Equal(1f, Map.ShopBar.alpha);
+			Run("click " + GALAXIES + "[1]/Buttons1", "wait 0.5");
+			Assert.Equal("Collect <sprite=0> 12 to unlock that system!", Map.ToolTip.Text.text);
+			Run("click " + GALAXIES + "[1]/Buttons0", "wait 2");
+			Assert.Equal(5, Map.PlanetSystem.SystemData.Id);
+
+			Run("swipe right", "wait 2");
+			Assert.Equal(4, Map.PlanetSystem.SystemData.Id);
+			Assert.Equal(0, Map.ActiveGalaxy);
+			Assert.Equal("Draco Major", Map.PlanetSystem.Planets[0].NameLabel.text);
+			Assert.False(Active(PLANETS + "0/Lock"));
+			Assert.True(Active(PLANETS + "0/New"));
+			Assert.Equal(3, Map.PlanetSystem.Planets[0].Stars.Count(_s => _s.gameObject.activeSelf));
+			Run("click " + MAP + "GalaxySelection/SystemArrowRight", "wait 2");
+			Assert.Equal(1, Map.ActiveGalaxy);
+
+			Run("click " + MAP + "ShopBar", "wait 1");
+			Assert.Equal(Game.STATE_SHOP, State);
+		}
+
+		[Fact]
+		public void J6_PlanetChoice()
+		{
+			ToMainMenu();
+			Run("click GameUI/MainMenuPanel/BottomNavigation/Start", "wait 1", "tap " + PLANETS + "1", "wait 0.3");
+			Assert.NotEqual(Vector3.one, Map.PlanetSystem.Planets[1].Lock.transform.localScale);
+			Assert.False(Active(MAP + "PlanetInfo"));
+			Assert.Null(Map.PlanetVisual);
+
+			Run("tap " + PLANETS + "0", "wait 1");
+			Assert.True(Active(MAP + "PlanetInfo"));
+			Assert.Equal("Sol Terra", Map.PlanetInfo.NameLabel.text);
+			Assert.Equal(1, Game.Instance.Planet);
+			Assert.True(Active(MAP_NAV + "1"));
+
+			Run("tap 540 1850", "wait 1");
+			Assert.False(Active(MAP + "PlanetInfo"));
+			Assert.False(Active(MAP_NAV + "1"));
+
+			Run("tap " + PLANETS + "0", "wait 1", "click " + MAP_NAV + "1", "wait 1");
+			Assert.Equal(Game.STATE_MAIN_MENU, State);
+		}
+
+		[Fact]
+		public void J7_GearChoice()
+		{
+			ToMainMenu();
+			Run("click GameUI/MainMenuPanel/BottomNavigation/Start", "wait 1", "tap " + PLANETS + "0", "wait 1", "click " + MAP_NAV + "0", "wait 1");
+			Assert.Equal(Game.STATE_PLAYING, State);
+			EndDialog();
+			Run("key W", "wait 1", "click GameUI/LevelSuceededPanel/BottomNavigation/Next", "wait 3");
+
+			OpenGearSelection();
+			GearSelectionPanel gear = Map.GearSelection;
+			Assert.True(Map.GearSelectionMode);
+			Assert.Equal(1, (int)Data.GearCatergoriesUnlocked);
+			Assert.Equal("1x", gear.GearCategoryCounter[0].text);
+			Assert.Equal("1x", gear.GearRarityCounter[0].text);
+			Assert.True(gear.CategoryLocks[1].activeSelf);
+			Run("click " + MAP + "GearSelection/GearCategories1", "wait 0.5");
+			Assert.Equal("Defense Kit<sprite=0> 4 to unlock!", Map.ToolTip.Text.text);
+			Run("click " + MAP + "GearSelection/GearCategories0", "longtap " + MAP + "GearSelection/GearRarities0");
+			Assert.True(Map.GearCardToolTip.gameObject.activeSelf);
+			Assert.Equal(GachaManager.Instance.GearPool[1].Name, Map.GearCardToolTip.HeaderName.text);
+
+			Run("click " + MAP_NAV + "0", "wait 1");
+			Assert.True(Map.GearRequesterPanel.BackButton.activeSelf);
+			Run("click " + MAP + "GearRequester/BackButton", "wait 1");
+			Assert.False(Active(MAP + "GearRequester"));
+			Run("set " + MAP + "GearSelection/GearRarities0 true", "click " + MAP_NAV + "0", "wait 1");
+			Assert.Equal(Game.STATE_PLAYING, State);
+			Assert.Equal(1, Game.Instance.Player.CurrentGear.Id);
+			Assert.All(Game.Instance.Player.ActiveCards, _c => Assert.Contains(_c, GachaManager.Instance.GearPool[1].Gear));
+			Assert.False(Data.Gears.ContainsKey(1));
+
+			Run("key L", "wait 1");
+			EndDialog();
+			Run("click GameUI/LevelFailedPanel/BottomNavigation/GearSelection", "wait 2");
+			Assert.True(Map.GearSelectionMode);
+			Run("click " + MAP_NAV + "0", "wait 1");
+			Assert.True(Map.GearRequesterPanel.GetMoreGear.activeSelf);
+			Run("click " + MAP + "GearRequester/GetMoreGear", "wait 1");
+			Assert.Equal(Game.STATE_SHOP, State);
+
+			Run("click GameUI/ShopPanel/ShowAd", "wait 3");
+			OkReward("GameUI/ShopPanel/");
+			int rewarded = Data.GearsRewarded.Single();
+			Run("click GameUI/ShopPanel/BottomNavigation/Back", "wait 3");
+			Assert.True(Map.GearSelectionMode);
+			Assert.Empty(Data.GearsRewarded);
+			Assert.Equal(1, (int)Data.Gears[rewarded]);
+		}
+	}
+}

@@ -92,7 +92,7 @@ namespace TorvaTec
 
 			Connection counter = _endCity.ConnectionHandler.FindConnectionTo( m_city );
 
-			if( counter != null && counter.CounterConnection != null )
+			if( counter != null && ( counter.CounterConnection != null || _endCity.Owner.Id == m_city.Owner.Id ) )
 				counter = null;
 
 			Connection connection = ObjectManager.Instance.ConnectionPool.Spawn( "Connection" ).GetComponent<Connection>();

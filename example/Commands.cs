@@ -153,12 +153,9 @@ namespace TorvaTec.Example
 		// and simple tap (which see UI and world alike)
 		private static void Tap(Vector2 _position, GameObject _ui)
 		{
-			Send<IPointerDownHandler>(_ui, Pointer(_ui, _position), (_h, _d) => _h.OnPointerDown(_d));
-			EasyTouch.RaiseTouchStart(0, _position, _ui);
+			Press(_position, _ui);
 			Frames(1);
-			Send<IPointerUpHandler>(_ui, Pointer(_ui, _position), (_h, _d) => _h.OnPointerUp(_d));
-			Send<IPointerClickHandler>(_ui, Pointer(_ui, _position), (_h, _d) => _h.OnPointerClick(_d));
-			EasyTouch.RaiseTouchUp(0, _position, _ui);
+			Release(_position, _ui);
 			EasyTouch.RaiseSimpleTap(0, _position, _ui);
 			Frames(1);
 		}
@@ -174,16 +171,26 @@ namespace TorvaTec.Example
 		{
 			GameObject ui;
 			Vector2 position = Point(_at, out ui);
-			Send<IPointerDownHandler>(ui, Pointer(ui, position), (_h, _d) => _h.OnPointerDown(_d));
-			EasyTouch.RaiseTouchStart(0, position, ui);
+			Press(position, ui);
 			Frames(Mathf.RoundToInt(LONG_TAP_TIME / STEP));
 			EasyTouch.RaiseLongTapStart(0, position, ui);
 			Frames(1);
-			Send<IPointerUpHandler>(ui, Pointer(ui, position), (_h, _d) => _h.OnPointerUp(_d));
-			Send<IPointerClickHandler>(ui, Pointer(ui, position), (_h, _d) => _h.OnPointerClick(_d));
-			EasyTouch.RaiseTouchUp(0, position, ui);
+			Release(position, ui);
 			EasyTouch.RaiseLongTapEnd(0, position, ui);
 			Frames(1);
+		}
+
+		private static void Press(Vector2 _position, GameObject _ui)
+		{
+			Send<IPointerDownHandler>(_ui, Pointer(_ui, _position), (_h, _d) => _h.OnPointerDown(_d));
+			EasyTouch.RaiseTouchStart(0, _position, _ui);
+		}
+
+		private static void Release(Vector2 _position, GameObject _ui)
+		{
+			Send<IPointerUpHandler>(_ui, Pointer(_ui, _position), (_h, _d) => _h.OnPointerUp(_d));
+			Send<IPointerClickHandler>(_ui, Pointer(_ui, _position), (_h, _d) => _h.OnPointerClick(_d));
+			EasyTouch.RaiseTouchUp(0, _position, _ui);
 		}
 
 		// from a UI element: pointer and drag events to it; else a finger moving over the world

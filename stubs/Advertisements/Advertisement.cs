@@ -1,21 +1,8 @@
-// Stand-in for Unity Ads' UnityEngine.Advertisements: every placement has an ad ready; showing it logs it and reports the chosen result.
-using System.Collections.Generic;
-
+// Stand-in for Unity Ads' UnityEngine.Advertisements: every placement has an ad ready; showing it logs it and reports it finished.
 namespace UnityEngine.Advertisements
 {
 	public static class Advertisement
 	{
-		// Host/test switch: the result every shown ad reports. Finished again after Host.Reset.
-		public static ShowResult TestResult = ShowResult.Finished;
-
-		// The placements of the ads shown so far, cleared on Host.Reset.
-		public static readonly List<string> ShownAds = new List<string>();
-
-		static Advertisement()
-		{
-			Host.Resetting += OnHostResetting;
-		}
-
 		#region properties
 		public static bool isInitialized
 		{
@@ -36,20 +23,11 @@ namespace UnityEngine.Advertisements
 
 		public static void Show(string _placementId, ShowOptions _options)
 		{
-			ShownAds.Add(_placementId);
-			Debug.Log("Advertisement: ad of placement " + _placementId + " shown, " + TestResult);
+			Debug.Log("Advertisement: ad of placement " + _placementId + " shown, " + ShowResult.Finished);
 			if (_options != null && _options.resultCallback != null)
 			{
-				_options.resultCallback(TestResult);
+				_options.resultCallback(ShowResult.Finished);
 			}
-		}
-		#endregion
-
-		#region private methods
-		private static void OnHostResetting()
-		{
-			TestResult = ShowResult.Finished;
-			ShownAds.Clear();
 		}
 		#endregion
 	}

@@ -18,13 +18,6 @@ namespace CodeStage.AntiCheat.Detectors
 			Host.Resetting += OnHostResetting;
 		}
 
-		#region properties
-		public static bool IsRunning
-		{
-			get { return m_instance != null && m_instance.m_callback != null; }
-		}
-		#endregion
-
 		#region public methods
 		public static void StartDetection(Action _callback)
 		{
@@ -42,7 +35,7 @@ namespace CodeStage.AntiCheat.Detectors
 
 		internal static void ReportTampering()
 		{
-			if (IsRunning)
+			if (m_instance != null && m_instance.m_callback != null)
 			{
 				m_instance.m_cheatingDetected = true;
 			}

@@ -64,7 +64,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		#endregion
 
 		#region private methods
-		internal static int NewCryptoKey()
+		private static int NewCryptoKey()
 		{
 			lock (m_random)
 			{

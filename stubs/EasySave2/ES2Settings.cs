@@ -8,13 +8,9 @@ public class ES2Settings
 		Resources
 	}
 
-	public SaveLocation saveLocation = SaveLocation.File;
+	public SaveLocation saveLocation;
 
-	public ES2Settings()
-	{
-	}
-
-	public ES2Settings(SaveLocation _saveLocation)
+	public ES2Settings(SaveLocation _saveLocation = SaveLocation.File)
 	{
 		saveLocation = _saveLocation;
 	}

@@ -56,12 +56,7 @@ public class ES2Writer : IDisposable
 		}
 	}
 
-	public void Save()
-	{
-		Save(true);
-	}
-
-	public void Save(bool _checkForOverwrite)
+	public void Save(bool _checkForOverwrite = true)
 	{
 		m_writer.Flush();
 		switch (m_settings.saveLocation)

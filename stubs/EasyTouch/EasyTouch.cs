@@ -27,7 +27,7 @@ namespace HedgehogTeam.EasyTouch
 		public static event GestureHandler On_SwipeEnd;
 		public static event GestureHandler On_Pinch;
 
-		// The fingers touching now (between RaiseTouchStart and RaiseTouchUp / RaiseCancel), by index.
+		// The fingers touching now (between RaiseTouchStart and RaiseTouchUp), by index.
 		private static readonly Dictionary<int, Gesture> s_fingers = new Dictionary<int, Gesture>();
 
 		static EasyTouch()
@@ -57,32 +57,17 @@ namespace HedgehogTeam.EasyTouch
 		// gesture also moves Input.mousePosition there, as a mouse driving the finger does.
 		public static void RaiseTouchStart(int _fingerIndex, Vector2 _position, GameObject _uiElement = null)
 		{
-			Gesture gesture = Make(_fingerIndex, _position, _uiElement);
-			s_fingers[_fingerIndex] = gesture;
-			Raise(On_TouchStart, gesture);
+			Touch(On_TouchStart, _fingerIndex, _position, _uiElement);
 		}
 
 		public static void RaiseTouchDown(int _fingerIndex, Vector2 _position, GameObject _uiElement = null)
 		{
-			Gesture gesture = Make(_fingerIndex, _position, _uiElement);
-			s_fingers[_fingerIndex] = gesture;
-			Raise(On_TouchDown, gesture);
+			Touch(On_TouchDown, _fingerIndex, _position, _uiElement);
 		}
 
 		public static void RaiseTouchUp(int _fingerIndex, Vector2 _position, GameObject _uiElement = null)
 		{
-			Gesture gesture = Make(_fingerIndex, _position, _uiElement);
-			s_fingers[_fingerIndex] = gesture;
-			Raise(On_TouchUp, gesture);
-			s_fingers.Remove(_fingerIndex);
-		}
-
-		// The finger is lost at its last position.
-		public static void RaiseCancel(int _fingerIndex)
-		{
-			Gesture gesture;
-			if (!s_fingers.TryGetValue(_fingerIndex, out gesture)) { gesture = new Gesture { fingerIndex = _fingerIndex }; }
-			Raise(On_Cancel, gesture);
+			Touch(On_TouchUp, _fingerIndex, _position, _uiElement);
 			s_fingers.Remove(_fingerIndex);
 		}
 
@@ -122,6 +107,14 @@ namespace HedgehogTeam.EasyTouch
 		}
 
 		#endregion
+
+		// The finger's gesture, kept while it touches.
+		private static void Touch(GestureHandler _handlers, int _fingerIndex, Vector2 _position, GameObject _uiElement)
+		{
+			Gesture gesture = Make(_fingerIndex, _position, _uiElement);
+			s_fingers[_fingerIndex] = gesture;
+			Raise(_handlers, gesture);
+		}
 
 		private static Gesture Make(int _fingerIndex, Vector2 _position, GameObject _uiElement)
 		{

@@ -10,7 +10,7 @@ namespace UnityEngine.Purchasing
 			products = new List<ProductDefinition>();
 		}
 
-		internal List<ProductDefinition> products { get; private set; }
+		internal List<ProductDefinition> products { get; }
 
 		public static ConfigurationBuilder Instance(StandardPurchasingModule _module)
 		{
@@ -19,7 +19,7 @@ namespace UnityEngine.Purchasing
 
 		public ConfigurationBuilder AddProduct(string _id, ProductType _type)
 		{
-			products.Add(new ProductDefinition(_id, _type));
+			products.Add(new ProductDefinition(_id));
 			return this;
 		}
 	}

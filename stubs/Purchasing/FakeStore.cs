@@ -21,7 +21,7 @@ namespace UnityEngine.Purchasing
 		}
 
 		#region properties
-		public ProductCollection products { get; private set; }
+		public ProductCollection products { get; }
 		#endregion
 
 		#region public methods

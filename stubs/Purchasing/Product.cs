@@ -7,12 +7,11 @@ namespace UnityEngine.Purchasing
 		{
 			definition = _definition;
 			metadata = _metadata;
-			availableToPurchase = true;
 		}
 
-		public ProductDefinition definition { get; private set; }
-		public ProductMetadata metadata { get; private set; }
-		public bool availableToPurchase { get; private set; }
+		public ProductDefinition definition { get; }
+		public ProductMetadata metadata { get; }
+		public bool availableToPurchase { get { return true; } }
 		public string receipt { get; internal set; }
 		public string transactionID { get; internal set; }
 	}

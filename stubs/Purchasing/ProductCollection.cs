@@ -1,6 +1,4 @@
 // Stand-in for Unity IAP's UnityEngine.Purchasing: the store's products.
-using System;
-
 namespace UnityEngine.Purchasing
 {
 	public class ProductCollection
@@ -10,11 +8,6 @@ namespace UnityEngine.Purchasing
 			all = _all;
 		}
 
-		public Product[] all { get; private set; }
-
-		public Product WithID(string _id)
-		{
-			return Array.Find(all, _product => _product.definition.id == _id);
-		}
+		public Product[] all { get; }
 	}
 }

@@ -3,15 +3,12 @@ namespace UnityEngine.Purchasing
 {
 	public class ProductDefinition
 	{
-		public ProductDefinition(string _id, ProductType _type)
+		internal ProductDefinition(string _id)
 		{
 			id = _id;
-			storeSpecificId = _id;
-			type = _type;
 		}
 
-		public string id { get; private set; }
-		public string storeSpecificId { get; private set; }
-		public ProductType type { get; private set; }
+		public string id { get; }
+		public string storeSpecificId { get { return id; } }
 	}
 }

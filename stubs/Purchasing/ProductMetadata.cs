@@ -3,11 +3,11 @@ namespace UnityEngine.Purchasing
 {
 	public class ProductMetadata
 	{
-		public ProductMetadata(string _localizedPriceString)
+		internal ProductMetadata(string _localizedPriceString)
 		{
 			localizedPriceString = _localizedPriceString;
 		}
 
-		public string localizedPriceString { get; private set; }
+		public string localizedPriceString { get; }
 	}
 }

@@ -8,6 +8,6 @@ namespace UnityEngine.Purchasing
 			purchasedProduct = _purchasedProduct;
 		}
 
-		public Product purchasedProduct { get; private set; }
+		public Product purchasedProduct { get; }
 	}
 }

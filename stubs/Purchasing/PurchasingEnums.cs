@@ -3,22 +3,17 @@ namespace UnityEngine.Purchasing
 {
 	public enum ProductType
 	{
-		Consumable,
-		NonConsumable,
-		Subscription
+		Consumable
 	}
 
 	public enum FakeStoreUIMode
 	{
-		Default,
-		StandardUser,
-		DeveloperUser
+		StandardUser
 	}
 
 	public enum PurchaseProcessingResult
 	{
-		Complete,
-		Pending
+		Complete
 	}
 
 	public enum PurchaseFailureReason

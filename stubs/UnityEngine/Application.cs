@@ -6,9 +6,7 @@ namespace UnityEngine
 {
 	public enum DeviceType
 	{
-		Unknown,
 		Handheld,
-		Console,
 		Desktop
 	}
 

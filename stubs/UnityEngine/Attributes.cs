@@ -25,13 +25,6 @@ namespace UnityEngine
 	public sealed class SpaceAttribute : Attribute
 	{
 		public SpaceAttribute() { }
-		public SpaceAttribute(float _height) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public sealed class HeaderAttribute : Attribute
-	{
-		public HeaderAttribute(string _header) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]

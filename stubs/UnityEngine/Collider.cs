@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine engine: sphere, box and mesh colliders (a mesh collider is the unit cube of its object).
+// Stand-in for Unity's UnityEngine engine: sphere, box and mesh colliders (a box or mesh collider is the unit cube of its object).
 using System;
 
 namespace UnityEngine
@@ -7,13 +7,10 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 
-		internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
-		internal virtual Vector3 LocalSize { get { return Vector3.one; } }
-
 		private Vector3 Axis(int _i, out float _half)
 		{
 			Vector3 s = transform.lossyScale;
-			_half = Math.Abs(s[_i] * LocalSize[_i]) * 0.5f;
+			_half = Math.Abs(s[_i]) * 0.5f;
 			return transform.rotation * (_i == 0 ? Vector3.right : _i == 1 ? Vector3.up : Vector3.forward);
 		}
 
@@ -21,7 +18,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				var b = new Bounds(transform.TransformPoint(LocalCenter), Vector3.zero);
+				var b = new Bounds(transform.position, Vector3.zero);
 				Vector3 e = Vector3.zero;
 				for (int i = 0; i < 3; i++)
 				{
@@ -36,7 +33,7 @@ namespace UnityEngine
 
 		internal virtual bool Intersect(Ray _ray, out float _distance)
 		{
-			Vector3 p = transform.TransformPoint(LocalCenter) - _ray.origin;
+			Vector3 p = transform.position - _ray.origin;
 			float tMin = 0, tMax = float.MaxValue;
 			bool inside = true;
 			_distance = 0;
@@ -61,7 +58,7 @@ namespace UnityEngine
 
 		internal virtual float DistanceTo(Vector3 _point)
 		{
-			Vector3 c = transform.TransformPoint(LocalCenter);
+			Vector3 c = transform.position;
 			Vector3 q = c;
 			for (int i = 0; i < 3; i++)
 			{
@@ -75,11 +72,6 @@ namespace UnityEngine
 
 	public sealed class BoxCollider : Collider
 	{
-		public Vector3 center;
-		public Vector3 size = Vector3.one;
-
-		internal override Vector3 LocalCenter { get { return center; } }
-		internal override Vector3 LocalSize { get { return size; } }
 	}
 
 	public sealed class MeshCollider : Collider
@@ -88,10 +80,9 @@ namespace UnityEngine
 
 	public sealed class SphereCollider : Collider
 	{
-		public Vector3 center;
 		public float radius = 0.5f;
 
-		private Vector3 WorldCenter { get { return transform.TransformPoint(center); } }
+		private Vector3 WorldCenter { get { return transform.position; } }
 
 		private float WorldRadius
 		{

@@ -44,12 +44,5 @@ namespace UnityEngine
 		public byte a;
 
 		public Color32(byte _r, byte _g, byte _b, byte _a) { r = _r; g = _g; b = _b; a = _a; }
-
-		public static implicit operator Color32(Color _c)
-		{
-			return new Color32(ToByte(_c.r), ToByte(_c.g), ToByte(_c.b), ToByte(_c.a));
-		}
-
-		private static byte ToByte(float _v) { return (byte)Math.Round(Mathf.Clamp01(_v) * 255f); }
 	}
 }

@@ -13,15 +13,9 @@ namespace UnityEngine
 		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(Type _type) { return m_GameObject.GetComponent(_type); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool _includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(_includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool _includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(_includeInactive); }
-
-		public void SendMessageUpwards(string _methodName, object _value = null, SendMessageOptions _options = SendMessageOptions.RequireReceiver)
-		{
-			m_GameObject.SendMessageUpwards(_methodName, _value, _options);
-		}
 
 		internal virtual void BeforeDestroy() { }
 

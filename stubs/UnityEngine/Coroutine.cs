@@ -5,35 +5,22 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class YieldInstruction
-	{
-	}
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float m_Seconds;
 
 		public WaitForSeconds(float _seconds) { m_Seconds = _seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction
+	public sealed class WaitForEndOfFrame
 	{
 	}
 
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal static readonly List<Coroutine> s_Running = new List<Coroutine>();
 
 		internal readonly MonoBehaviour m_Owner;
-		internal readonly IEnumerator m_Root;
 		internal bool m_Done;
 		private readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		private object m_Wait;
@@ -43,7 +30,6 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour _owner, IEnumerator _routine)
 		{
 			m_Owner = _owner;
-			m_Root = _routine;
 			m_Stack.Push(_routine);
 		}
 
@@ -67,7 +53,7 @@ namespace UnityEngine
 				if (m_Done) { return; }
 				if (!moved) { m_Stack.Pop(); continue; }
 				object y = top.Current;
-				if (y is IEnumerator && !(y is CustomYieldInstruction)) { m_Stack.Push((IEnumerator)y); continue; }
+				if (y is IEnumerator) { m_Stack.Push((IEnumerator)y); continue; }
 				m_Wait = y;
 				m_WaitFrame = y is WaitForEndOfFrame && Host.InFrame ? Time.frameCount : Time.frameCount + 1;
 				WaitForSeconds w = y as WaitForSeconds;
@@ -91,8 +77,6 @@ namespace UnityEngine
 			if (_endOfFrame) { return false; }
 			if (m_Wait is WaitForSeconds) { return Time.time >= m_WaitUntil && Time.frameCount >= m_WaitFrame; }
 			if (m_Wait is Coroutine) { return ((Coroutine)m_Wait).m_Done; }
-			CustomYieldInstruction custom = m_Wait as CustomYieldInstruction;
-			if (custom != null) { return !custom.keepWaiting; }
 			return Time.frameCount >= m_WaitFrame;
 		}
 

@@ -8,10 +8,8 @@ namespace UnityEngine
 		public static bool isDebugBuild { get; set; }
 
 		public static void Log(object _message) { Console.WriteLine(Text(_message)); }
-		public static void Log(object _message, Object _context) { Log(_message); }
 		public static void LogWarning(object _message) { Console.WriteLine("Warning: " + Text(_message)); }
 		public static void LogError(object _message) { Console.WriteLine("Error: " + Text(_message)); }
-		public static void LogError(object _message, Object _context) { LogError(_message); }
 		public static void LogException(Exception _exception) { Console.WriteLine("Exception: " + _exception); }
 
 		private static string Text(object _message) { return _message == null ? "Null" : _message.ToString(); }

@@ -15,8 +15,6 @@ namespace UnityEngine
 		internal bool m_Asset;
 		private string m_Tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string _name, params Type[] _components)
 		{
 			name = _name;
@@ -143,9 +141,8 @@ namespace UnityEngine
 
 		#region Messages and lookup
 
-		public void SendMessageUpwards(string _methodName, object _value, SendMessageOptions _options = SendMessageOptions.RequireReceiver)
+		public void SendMessageUpwards(string _methodName, object _value, SendMessageOptions _options)
 		{
-			bool received = false;
 			for (Transform t = m_Transform; t != null; t = t.m_Parent)
 			{
 				if (!t.gameObject.activeInHierarchy) { continue; }
@@ -156,15 +153,10 @@ namespace UnityEngine
 					{
 						MethodInfo m = FindMessage(type, _methodName, _value);
 						if (m == null) { continue; }
-						received = true;
 						MonoBehaviour.Call(c, m, m.GetParameters().Length == 1 ? new object[] { _value } : null);
 						break;
 					}
 				}
-			}
-			if (!received && _options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("SendMessage " + _methodName + " has no receiver!");
 			}
 		}
 
@@ -212,7 +204,6 @@ namespace UnityEngine
 
 	public enum SendMessageOptions
 	{
-		RequireReceiver,
 		DontRequireReceiver
 	}
 }

@@ -65,18 +65,6 @@ namespace UnityEngine
 			foreach (GameObject go in _assetRoots) { go.Refresh(); }
 		}
 
-		public static GameObject Find(string _path)
-		{
-			string[] parts = _path.Trim('/').Split(new[] { '/' }, 2);
-			foreach (GameObject go in GameObject.s_All)
-			{
-				if (go.transform.parent != null || go.IsAsset || go.name != parts[0]) { continue; }
-				Transform t = parts.Length == 1 ? go.transform : go.transform.Find(parts[1]);
-				if (t != null) { return t.gameObject; }
-			}
-			return null;
-		}
-
 		public static IEnumerable<GameObject> SceneRoots()
 		{
 			foreach (GameObject go in GameObject.s_All.ToArray())
@@ -85,34 +73,11 @@ namespace UnityEngine
 			}
 		}
 
-		public static GameObject RaycastUI(Vector2 _screenPoint)
-		{
-			GameObject hit = null;
-			foreach (GameObject root in SceneRoots()) { RaycastUI(root.transform, _screenPoint, ref hit); }
-			return hit;
-		}
-
-		private static void RaycastUI(Transform _t, Vector2 _point, ref GameObject _hit)
-		{
-			if (!_t.gameObject.activeInHierarchy) { return; }
-			RectTransform rt = _t as RectTransform;
-			foreach (UI.Graphic g in _t.GetComponents<UI.Graphic>())
-			{
-				if (rt != null && g.isActiveAndEnabled && g.raycastTarget && rt.ScreenRect().Contains(_point) && CanvasGroup.Allows(_t.gameObject, true))
-				{
-					_hit = _t.gameObject;
-				}
-			}
-			foreach (Transform child in _t.m_Children.ToArray()) { RaycastUI(child, _point, ref _hit); }
-		}
-
 		#endregion
 
 		#region Input
 
 		public static void PressKey(KeyCode _key) { Input.Press(_key); }
-
-		public static void SetKey(KeyCode _key, bool _down) { Input.Set(_key, _down); }
 
 		#endregion
 
@@ -139,6 +104,7 @@ namespace UnityEngine
 			Resources.s_Registered.Clear();
 			Time.Reset();
 			Input.Reset();
+			Random.s_Random = new System.Random(0);
 			Screen.width = 1080;
 			Screen.height = 1920;
 			Application.persistentDataPath = Application.DefaultDataPath();

@@ -5,16 +5,12 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow
+		Tab = 9, Return = 13, Escape = 27, Space = 32, Alpha1 = 49, Alpha2, Alpha3, L = 108, W = 119,
+		Keypad1 = 257, Keypad2, Keypad3, UpArrow = 273, DownArrow, RightArrow, LeftArrow
 	}
 
 	public static class Input
 	{
-		private static readonly HashSet<KeyCode> s_Wanted = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> s_Pulsed = new HashSet<KeyCode>();
 		private static HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
@@ -37,15 +33,9 @@ namespace UnityEngine
 
 		internal static void Press(KeyCode _key) { s_Pulsed.Add(_key); }
 
-		internal static void Set(KeyCode _key, bool _down)
-		{
-			if (_down) { s_Wanted.Add(_key); } else { s_Wanted.Remove(_key); }
-		}
-
 		internal static void BeginFrame()
 		{
-			var held = new HashSet<KeyCode>(s_Wanted);
-			held.UnionWith(s_Pulsed);
+			var held = new HashSet<KeyCode>(s_Pulsed);
 			s_Pulsed.Clear();
 			s_Down.Clear();
 			s_Up.Clear();
@@ -58,7 +48,6 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			s_Wanted.Clear();
 			s_Pulsed.Clear();
 			s_Held.Clear();
 			s_Down.Clear();

@@ -11,13 +11,10 @@ namespace UnityEngine
 		public const float Rad2Deg = 180f / PI;
 
 		public static float Abs(float _v) { return Math.Abs(_v); }
-		public static int Abs(int _v) { return Math.Abs(_v); }
 		public static float Max(float _a, float _b) { return Math.Max(_a, _b); }
 		public static int Max(int _a, int _b) { return Math.Max(_a, _b); }
-		public static float Min(float _a, float _b) { return Math.Min(_a, _b); }
 		public static int Min(int _a, int _b) { return Math.Min(_a, _b); }
 		public static float Clamp(float _v, float _min, float _max) { return _v < _min ? _min : _v > _max ? _max : _v; }
-		public static int Clamp(int _v, int _min, int _max) { return _v < _min ? _min : _v > _max ? _max : _v; }
 		public static float Clamp01(float _v) { return Clamp(_v, 0, 1); }
 		public static float Round(float _v) { return (float)Math.Round(_v, MidpointRounding.ToEven); }
 		public static int RoundToInt(float _v) { return (int)Math.Round(_v, MidpointRounding.ToEven); }
@@ -47,9 +44,7 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		private static System.Random s_Random = new System.Random();
-
-		public static void InitState(int _seed) { s_Random = new System.Random(_seed); }
+		internal static System.Random s_Random = new System.Random(0);
 
 		public static float Range(float _min, float _max) { return _min + (float)s_Random.NextDouble() * (_max - _min); }
 

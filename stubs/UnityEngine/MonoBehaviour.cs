@@ -107,19 +107,6 @@ namespace UnityEngine
 			return co;
 		}
 
-		public void StopCoroutine(Coroutine _routine)
-		{
-			if (_routine != null && _routine.m_Owner == this) { _routine.m_Done = true; }
-		}
-
-		public void StopCoroutine(IEnumerator _routine)
-		{
-			foreach (Coroutine co in Coroutine.s_Running)
-			{
-				if (co.m_Owner == this && co.m_Root == _routine) { co.m_Done = true; }
-			}
-		}
-
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine co in Coroutine.s_Running)

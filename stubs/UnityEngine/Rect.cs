@@ -15,9 +15,6 @@ namespace UnityEngine
 		public Vector2 min { get { return new Vector2(Math.Min(x, x + width), Math.Min(y, y + height)); } }
 		public Vector2 max { get { return new Vector2(Math.Max(x, x + width), Math.Max(y, y + height)); } }
 		public Vector2 center { get { return new Vector2(x + width / 2, y + height / 2); } }
-		public Vector2 size { get { return new Vector2(width, height); } }
-
-		public bool Contains(Vector2 _p) { return _p.x >= min.x && _p.x < max.x && _p.y >= min.y && _p.y < max.y; }
 
 		public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
 	}
@@ -29,7 +26,6 @@ namespace UnityEngine
 
 		public Bounds(Vector3 _center, Vector3 _size) { center = _center; extents = _size * 0.5f; }
 
-		public Vector3 size { get { return extents * 2; } set { extents = value * 0.5f; } }
 		public Vector3 min { get { return center - extents; } }
 		public Vector3 max { get { return center + extents; } }
 

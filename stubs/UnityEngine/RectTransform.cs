@@ -13,7 +13,6 @@ namespace UnityEngine
 		public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
 		public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
 		public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
-		public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 
 		public Vector3 anchoredPosition3D
 		{
@@ -55,14 +54,6 @@ namespace UnityEngine
 		{
 			m_AnchoredPosition = new Vector2(_value.x, _value.y) - AnchorReference();
 			base.SetLocalPosition(new Vector3(0, 0, _value.z));
-		}
-
-		internal Rect ScreenRect()
-		{
-			Rect r = rect;
-			Vector3 a = TransformPoint(new Vector3(r.x, r.y, 0));
-			Vector3 b = TransformPoint(new Vector3(r.x + r.width, r.y + r.height, 0));
-			return new Rect(System.Math.Min(a.x, b.x), System.Math.Min(a.y, b.y), System.Math.Abs(b.x - a.x), System.Math.Abs(b.y - a.y));
 		}
 	}
 }

@@ -3,7 +3,6 @@ namespace UnityEngine
 {
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 		private Material m_Material;
 		private bool m_Instanced;
 

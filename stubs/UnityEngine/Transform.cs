@@ -5,12 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space
-	{
-		World,
-		Self
-	}
-
 	public class Transform : Component, IEnumerable
 	{
 		private Vector3 m_LocalPosition;
@@ -44,8 +38,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		internal Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Vector3 TransformPoint(Vector3 _p)
 		{
@@ -62,9 +54,9 @@ namespace UnityEngine
 
 		private static float Div(float _a, float _b) { return Math.Abs(_b) < 1e-12f ? 0 : _a / _b; }
 
-		public void Translate(Vector3 _translation, Space _relativeTo = Space.Self)
+		public void Translate(Vector3 _translation)
 		{
-			position += _relativeTo == Space.Self ? rotation * _translation : _translation;
+			position += rotation * _translation;
 		}
 
 		public void LookAt(Vector3 _worldPosition, Vector3 _worldUp)

@@ -14,23 +14,15 @@ namespace UnityEngine
 		public static Vector2 one { get { return new Vector2(1, 1); } }
 
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
-		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 
 		public static Vector2 Lerp(Vector2 _a, Vector2 _b, float _t) { _t = Mathf.Clamp01(_t); return _a + (_b - _a) * _t; }
 
 		public static Vector2 operator +(Vector2 _a, Vector2 _b) { return new Vector2(_a.x + _b.x, _a.y + _b.y); }
 		public static Vector2 operator -(Vector2 _a, Vector2 _b) { return new Vector2(_a.x - _b.x, _a.y - _b.y); }
-		public static Vector2 operator -(Vector2 _a) { return new Vector2(-_a.x, -_a.y); }
 		public static Vector2 operator *(Vector2 _a, float _d) { return new Vector2(_a.x * _d, _a.y * _d); }
-		public static Vector2 operator *(float _d, Vector2 _a) { return new Vector2(_a.x * _d, _a.y * _d); }
-		public static Vector2 operator /(Vector2 _a, float _d) { return new Vector2(_a.x / _d, _a.y / _d); }
-		public static bool operator ==(Vector2 _a, Vector2 _b) { return (_a - _b).magnitude < 1e-5f; }
-		public static bool operator !=(Vector2 _a, Vector2 _b) { return !(_a == _b); }
 		public static implicit operator Vector2(Vector3 _v) { return new Vector2(_v.x, _v.y); }
 		public static implicit operator Vector3(Vector2 _v) { return new Vector3(_v.x, _v.y, 0); }
 
-		public override bool Equals(object _o) { return _o is Vector2 && this == (Vector2)_o; }
-		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
 		public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
 	}
 }

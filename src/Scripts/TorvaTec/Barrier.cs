@@ -7,18 +7,11 @@ namespace TorvaTec
 	{
 		private BarrierAnimationController m_animationController;
 		private float m_startTimer;
-		private float m_changeTimer;
 		private Tween m_explodeTween;
 
 		public bool Closed { get; private set; }
 
-		public float ChangeTimer
-		{
-			get
-			{
-				return m_changeTimer;
-			}
-		}
+		public float ChangeTimer { get; private set; }
 
 		public void Init( Vector3 _position, bool _dynamic, float _changeTime, float _startTime )
 		{
@@ -32,7 +25,7 @@ namespace TorvaTec
 			transform.localScale = Vector3.one;
 
 			m_startTimer = 0f;
-			m_changeTimer = 0f;
+			ChangeTimer = 0f;
 
 			m_animationController = GetComponentInChildren<BarrierAnimationController>();
 			m_animationController.BarrierType = _dynamic ? BarrierType.TEMPORAL : BarrierType.STATIC;
@@ -109,12 +102,12 @@ namespace TorvaTec
 				return;
 			}
 
-			m_changeTimer += Time.deltaTime;
+			ChangeTimer += Time.deltaTime;
 
-			if( m_changeTimer < Data.ChangeTime )
+			if( ChangeTimer < Data.ChangeTime )
 				return;
 
-			m_changeTimer = 0f;
+			ChangeTimer = 0f;
 
 			SetClosed( !Closed );
 			NodeUI.SwitchBarrierProgressColors();

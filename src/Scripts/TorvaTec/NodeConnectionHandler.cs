@@ -5,7 +5,7 @@ namespace TorvaTec
 {
 	public class NodeConnectionHandler : MonoBehaviour
 	{
-		public const float MAX_CONNECTION_DISTANCE = 20f;
+		private const float MAX_CONNECTION_DISTANCE = 20f;
 		public const float CITY_RADIUS = 1.5f;
 		public const float BARRIER_RADIUS = 2.5f;
 
@@ -220,7 +220,7 @@ namespace TorvaTec
 		{
 			float dx = _end.X - _start.X;
 			float dz = _end.Z - _start.Z;
-			float length = Mathf.Sqrt( dx * dx + dz * dz );
+			float length = LORVIVIOLib.utility.Math.Distance( _start.X, _start.Z, _end.X, _end.Z );
 
 			if( length <= 0f )
 				return false;
@@ -242,6 +242,11 @@ namespace TorvaTec
 			if( state == Connection.STATE_KILLED || state == Connection.STATE_BEING_KILLED )
 				return false;
 
+			return IsOwn( _connection, _outgoing );
+		}
+
+		private bool IsOwn( Connection _connection, bool _outgoing )
+		{
 			return ( _outgoing ? _connection.StartCity : _connection.EndCity ) == m_city;
 		}
 
@@ -279,7 +284,7 @@ namespace TorvaTec
 
 		private void Release( Connection _connection, bool _outgoing )
 		{
-			if( _connection.GetState() == Connection.STATE_KILLED || ( _outgoing ? _connection.StartCity : _connection.EndCity ) != m_city )
+			if( _connection.GetState() == Connection.STATE_KILLED || !IsOwn( _connection, _outgoing ) )
 				return;
 
 			ReleaseCounter( _connection );
@@ -301,7 +306,7 @@ namespace TorvaTec
 
 			foreach( Connection connection in _connections )
 			{
-				if( connection.GetState() == Connection.STATE_KILLED || ( _outgoing ? connection.StartCity : connection.EndCity ) != m_city )
+				if( connection.GetState() == Connection.STATE_KILLED || !IsOwn( connection, _outgoing ) )
 					m_removeList.Add( connection );
 			}
 

@@ -1,17 +1,13 @@
 // Stand-in for Unity IAP's UnityEngine.Purchasing.Security: the key data App Store receipts would be checked with.
+using System;
+
 namespace UnityEngine.Purchasing.Security
 {
 	public static class AppleTangle
 	{
-		private static readonly byte[] m_data =
-		{
-			0xb2, 0x4e, 0x19, 0xc7, 0x60, 0xfd, 0x35, 0x8a, 0x0f, 0xd6, 0x73, 0x2c, 0xe9, 0x51, 0xa4, 0x1b,
-			0x87, 0x3e, 0xf0, 0x6d, 0x12, 0xcb, 0x58, 0xa5, 0x4f, 0x90, 0x27, 0xde, 0x6b, 0x03, 0xba, 0x75
-		};
-
 		public static byte[] Data()
 		{
-			return (byte[])m_data.Clone();
+			return Convert.FromHexString("B24E19C760FD358A0FD6732CE951A41B873EF06D12CB58A54F9027DE6B03BA75");
 		}
 	}
 }

@@ -3,15 +3,15 @@ namespace UnityEngine.Purchasing.Security
 {
 	public class GooglePlayReceipt : IPurchaseReceipt
 	{
-		public GooglePlayReceipt(string _productID, string _transactionID, string _purchaseToken)
+		internal GooglePlayReceipt(string _productID, string _transactionID, string _purchaseToken)
 		{
 			productID = _productID;
 			transactionID = _transactionID;
 			purchaseToken = _purchaseToken;
 		}
 
-		public string productID { get; private set; }
-		public string transactionID { get; private set; }
-		public string purchaseToken { get; private set; }
+		public string productID { get; }
+		public string transactionID { get; }
+		public string purchaseToken { get; }
 	}
 }

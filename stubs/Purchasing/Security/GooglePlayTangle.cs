@@ -1,17 +1,13 @@
 // Stand-in for Unity IAP's UnityEngine.Purchasing.Security: the key data the Google Play receipts are checked with.
+using System;
+
 namespace UnityEngine.Purchasing.Security
 {
 	public static class GooglePlayTangle
 	{
-		private static readonly byte[] m_data =
-		{
-			0x3a, 0x91, 0x5c, 0xe2, 0x07, 0xb4, 0x6f, 0x18, 0xd3, 0x42, 0x8e, 0x7b, 0xc0, 0x25, 0xf9, 0x64,
-			0x1d, 0xa8, 0x53, 0xee, 0x96, 0x0b, 0x7c, 0x31, 0xcf, 0x84, 0x2a, 0xb7, 0x5e, 0xf1, 0x68, 0x0d
-		};
-
 		public static byte[] Data()
 		{
-			return (byte[])m_data.Clone();
+			return Convert.FromHexString("3A915CE207B46F18D3428E7BC025F9641DA853EE960B7C31CF842AB75EF1680D");
 		}
 	}
 }

@@ -3,17 +3,9 @@ namespace UnityEngine.EventSystems
 {
 	public abstract class UIBehaviour : MonoBehaviour
 	{
-		public virtual bool IsActive() { return isActiveAndEnabled; }
 	}
 
-	public class BaseEventData
-	{
-		public bool used { get; private set; }
-
-		public void Use() { used = true; }
-	}
-
-	public class PointerEventData : BaseEventData
+	public class PointerEventData
 	{
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }

@@ -39,7 +39,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction _call) { m_Runtime.Add(_call); }
-		public void RemoveListener(UnityAction _call) { m_Runtime.Remove(_call); }
 		public void AddPersistentListener(UnityAction _call) { m_Persistent.Add(_call); }
 		public void Invoke() { foreach (Delegate d in Listeners()) { ((UnityAction)d)(); } }
 	}
@@ -47,8 +46,6 @@ namespace UnityEngine.Events
 	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase
 	{
-		public void AddListener(UnityAction<T0> _call) { m_Runtime.Add(_call); }
-		public void RemoveListener(UnityAction<T0> _call) { m_Runtime.Remove(_call); }
 		public void AddPersistentListener(UnityAction<T0> _call) { m_Persistent.Add(_call); }
 		public void Invoke(T0 _arg0) { foreach (Delegate d in Listeners()) { ((UnityAction<T0>)d)(_arg0); } }
 	}

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI: Graphic base (colour, material, raycast target) of Image and TextMesh Pro.
+// Stand-in for Unity's UnityEngine.UI: Graphic base (colour, material) of Image and TextMesh Pro.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -7,7 +7,6 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 		public Material material;
 
 		public RectTransform rectTransform { get { return transform as RectTransform; } }

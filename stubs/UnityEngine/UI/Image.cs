@@ -3,9 +3,9 @@ namespace UnityEngine.UI
 {
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-		public enum OriginHorizontal { Left, Right }
+		public enum Type { Filled }
+		public enum FillMethod { Horizontal, Radial360 }
+		public enum OriginHorizontal { Right = 1 }
 
 		private float m_FillAmount = 1f;
 

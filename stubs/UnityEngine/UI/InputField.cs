@@ -10,25 +10,11 @@ namespace UnityEngine.UI
 		[Serializable]
 		public class SubmitEvent : UnityEvent<string> { }
 
-		[Serializable]
-		public class OnChangeEvent : UnityEvent<string> { }
-
 		private string m_Text = string.Empty;
 
 		public SubmitEvent onEndEdit = new SubmitEvent();
-		public OnChangeEvent onValueChanged = new OnChangeEvent();
 
-		public string text
-		{
-			get { return m_Text; }
-			set
-			{
-				value = value ?? string.Empty;
-				if (m_Text == value) { return; }
-				m_Text = value;
-				onValueChanged.Invoke(value);
-			}
-		}
+		public string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
 	}
 
 	public class ScrollRect : UIBehaviour

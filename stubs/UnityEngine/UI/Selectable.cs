@@ -9,7 +9,7 @@ namespace UnityEngine.UI
 	{
 		public bool interactable = true;
 
-		public bool IsInteractable() { return interactable && CanvasGroup.Allows(gameObject, false); }
+		public bool IsInteractable() { return interactable && CanvasGroup.Allows(gameObject); }
 
 		protected bool CanPress() { return isActiveAndEnabled && IsInteractable(); }
 	}

@@ -7,7 +7,7 @@ namespace TorvaTec.UI
 {
 	public class IntroPanel : MonoBehaviour
 	{
-		public const float CHARACTER_TIME = 0.03f;
+		private const float CHARACTER_TIME = 0.03f;
 
 		public TextMeshProUGUI StoryText;
 

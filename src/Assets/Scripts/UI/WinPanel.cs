@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using CodeStage.AntiCheat.ObscuredTypes;
-using DarkTonic.MasterAudio;
 using LORVIVIOLib;
 
 namespace TorvaTec.UI
@@ -71,10 +70,7 @@ namespace TorvaTec.UI
 
 		public static void Button_Next()
 		{
-			Game.Instance.Playfield.Destroy();
-
-			MasterAudio.PlaySoundAndForget("ui_button");
-			Game.Instance.GameFsm.SetState(Game.STATE_PLANET_SELECTION);
+			LosePanel.Button_GearSelection();
 		}
 
 		#endregion

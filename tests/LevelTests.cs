@@ -142,6 +142,7 @@ namespace TorvaTec.Tests
 			Assert.Equal("Counter Attack", Status.StatusBarHeader.text);
 			Assert.True(neutral.ConnectionHandler.HasConnectionTo(enemy));
 			Run("drag " + At(enemy) + " " + At(neutral));
+			Assert.Equal("Cut Your Connection", Status.StatusBarHeader.text);
 			Assert.False(neutral.ConnectionHandler.HasConnectionTo(enemy));
 
 			// a pinch zooms in
@@ -327,7 +328,7 @@ namespace TorvaTec.Tests
 			var events = Analytics.SentEvents;
 			Dictionary<string, object> start = events.Single(_e => _e.Key == "LevelStart").Value;
 			Dictionary<string, object> lost = events.Single(_e => _e.Key == "LostLevel").Value;
-			Assert.Equal("Tutorial1 -1 0 0", string.Join(" ", start["level"], start["gear"], start["difficulty"], start["medals"]));
+			Assert.Equal("Tutorial1 100 0 0", string.Join(" ", start["level"], start["gear"], start["difficulty"], start["medals"]));
 			Assert.Equal("Tutorial1 100 0 0", string.Join(" ", lost["level"], lost["gear"], lost["difficulty"], lost["medals"]));
 		}
 

@@ -65,20 +65,14 @@ namespace TorvaTec.Tests
 			Assert.Equal(Game.STATE_SETTINGS, State);
 			Run("click GameUI/SettingsPanel/BottomNavigation/Back", "wait 1");
 
-			Run("click GameUI/MainMenuPanel/BottomNavigation/Quit", "wait 1");
-			Assert.True(Active("GameUI/MainMenuPanel/YesNoRequester"));
-			Run("click GameUI/MainMenuPanel/YesNoRequester/No", "wait 1");
-			Assert.False(Active("GameUI/MainMenuPanel/YesNoRequester"));
-			Assert.False(Host.QuitRequested);
-			Assert.Equal(Game.STATE_MAIN_MENU, State);
-
 			Run("click GameUI/MainMenuPanel/BottomNavigation/Editor", "wait 1");
 			Assert.Equal(Game.STATE_LEVEL_EDIT, State);
 			Assert.True(Active("GameUI/LevelEditPanel"));
 			Run("click GameUI/LevelEditPanel/OnBackToMainMenu", "wait 1");
 			Assert.Equal(Game.STATE_MAIN_MENU, State);
 
-			Run("click GameUI/MainMenuPanel/BottomNavigation/Quit", "wait 1", "click GameUI/MainMenuPanel/YesNoRequester/Yes", "wait 1");
+			Run("click GameUI/MainMenuPanel/BottomNavigation/Quit");
+			Assert.False(Active("GameUI/MainMenuPanel/YesNoRequester"));
 			Assert.True(Host.QuitRequested);
 		}
 

@@ -524,8 +524,8 @@ namespace TorvaTec.UI
 		public static void StartLevel()
 		{
 			SetDifficulty();
-			TrackLevelStart();
 			Game.Instance.GameFsm.SetState(Game.STATE_PLAYING);
+			TrackLevelStart();
 		}
 
 		public static void Button_MainMenu2()

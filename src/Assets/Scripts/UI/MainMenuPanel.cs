@@ -16,7 +16,7 @@ namespace TorvaTec.UI
 	/// </summary>
 	public class MainMenuPanel : MonoBehaviour
 	{
-		private readonly System.Action[] m_buttonMethodsToInit = new System.Action[] { Button_Start, Button_Settings2, QuitGame, Button_Editor2 }; //order is important -> must match the enum of the prefab!
+		private readonly System.Action[] m_buttonMethodsToInit = new System.Action[] { Button_Start, Button_Settings2, Button_Quit, Button_Editor2 }; //order is important -> must match the enum of the prefab!
 		private static YesNoRequesterPanel m_yesNoRequester;
 
 		#region ProtectedFields

@@ -62,6 +62,7 @@ namespace TorvaTec.Tests
 				Run("set " + EDITOR + "TestWithBoosterButton true", "click " + EDITOR + "OnTestLevel", "wait 3");
 				Assert.Equal(Game.STATE_TEST_LEVEL, State);
 				Assert.Equal(3, playfield.CityList.Count);
+				Assert.Single(playfield.AiPlayers); // its gear drawn on a fresh save, before any gear category is unlocked
 				Assert.True(GameUI.Instance.PlayingPanel.GetComponent<PlayingPanel>().CardsList.activeInHierarchy);
 				Run("key W", "wait 1");
 				Assert.Equal(Game.STATE_PAUSED, State);

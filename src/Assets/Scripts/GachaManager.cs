@@ -403,8 +403,8 @@ namespace TorvaTec
                 int gearId = m_rarityGearPools[rarity][gearInPoolIndex];
                 GearData gear = GearPool[gearId];
 
-                //check if the category is unlocked
-                if (gear.Category < (int)persistentData.GearCatergoriesUnlocked) _drawPool.Add(gearId);
+                //check if the category is unlocked (the first one while none is)
+                if (gear.Category < Mathf.Max(1, (int)persistentData.GearCatergoriesUnlocked)) _drawPool.Add(gearId);
             }
         }
         public void CreateEditorCardPool()

@@ -139,6 +139,7 @@ namespace TorvaTec.Example
 					gear.CoolDownOverlayList[i].gameObject.SetActive(false);
 				}
 			}
+			CardSlots(playing.CardsList);
 			foreach (DragHandler card in playing.AiCards)
 			{
 				Card(card.gameObject);
@@ -188,6 +189,10 @@ namespace TorvaTec.Example
 			GameObject preview = Make.Add<BarrierAnimationController>(Make.Go(editor.Nodes.transform.Find("Barrier"), "Preview")).gameObject;
 			preview.AddComponent<barrier_test_script>().barrierReference = preview;
 
+			CardSlots(editor.Cards);
+			Make.Move(editor.Cards.transform, editor.BoosterScrollLeft, editor.BoosterScrollRight);
+			Make.On(editor.BoosterScrollLeft, editor, "OnBoosterScrollLeft");
+			Make.On(editor.BoosterScrollRight, editor, "OnBoosterScrollRight");
 			Make.Move(editor.NameInput.transform, editor.InputField, editor.ChangeNameButton, editor.LevelNameLabel);
 			Make.Go(editor.ChangeNameButton.transform, "Label", typeof(TextMeshProUGUI));
 			editor.InputField.gameObject.SetActive(false);
@@ -289,6 +294,15 @@ namespace TorvaTec.Example
 			Make.Add<PlayCardHandler>(_card);
 			Make.Add<DragHandler>(_card);
 			_card.AddComponent<CanvasGroup>();
+		}
+
+		// the slots of a list of the editor's cards, laid out as the hand
+		private static void CardSlots(GameObject _list)
+		{
+			for (int i = 0; i < 4; i++)
+			{
+				Card(Make.Go(_list.transform, "Card" + i));
+			}
 		}
 
 		// the bottom bar whose buttons a panel binds to its actions, in order

@@ -35,6 +35,14 @@ namespace TorvaTec.Tests
 			Run("click " + EDITOR + "TutorialButton", "click " + EDITOR + "ConquerNeutralsButton", "click " + EDITOR + "NameInput/ChangeNameButton",
 				"set " + EDITOR + "NameInput/InputField J17 Test");
 
+			// the card panel pages the editor's cards; two dropped on the cities apply and come back
+			Run("click " + EDITOR + "OnCardSelectorSelection", "drag " + EDITOR + "Cards/Card1 300,1150", "click " + EDITOR + "Cards/BoosterScrollRight",
+				"drag " + EDITOR + "Cards/Card3 780,960", "wait 1");
+			Assert.Equal(new[] { "Jammer", "Cleanse", "Wildcard", "Corrode" }, Cards(EDITOR + "Cards"));
+			Assert.Equal(Vector3.zero, Commands.Find(EDITOR + "Cards/Card3").transform.localPosition);
+			Assert.Equal("Fortify", human.Data.CardBooster.Name);
+			Assert.Equal("Corrode", playfield.CityList[1].Data.CardDebuff.Name);
+
 			using (new FileGuard(Level("J17Test"), Level("TestLevel"), "Assets/Prefabs/Sprites/Screenshots/PI_.jpg"))
 			{
 				Run("click " + EDITOR + "OnSaveFileRequester", "choose J17Test", "wait 1");
@@ -43,7 +51,7 @@ namespace TorvaTec.Tests
 				// a fresh editor loads it back through the file browser
 				Run("click " + EDITOR + "OnBackToMainMenu", "wait 1", "click GameUI/MainMenuPanel/BottomNavigation/Editor", "wait 1");
 				Assert.Empty(playfield.NodeList);
-				Run("click " + EDITOR + "OnOpenFileRequester", "choose J17Test.bytes", "wait 1");
+				Run("click " + EDITOR + "OnOpenFileRequester", "choose J17Test.bytes", "wait 3");
 				Assert.Equal("J17 Test", playfield.LevelName);
 				Assert.True(playfield.Tutorial && playfield.ConquerNeutrals);
 				Assert.Equal(10f, playfield.TerrainRotation);
@@ -57,6 +65,8 @@ namespace TorvaTec.Tests
 				Assert.True(barrier.Data.DynamicBarrier);
 				Assert.Equal(20f, barrier.Data.ChangeTime);
 				Assert.Equal(5f, barrier.Data.StartTime);
+				Assert.Equal("Fortify", human.Data.CardBooster.Name);
+				Assert.Equal("Corrode", playfield.CityList[1].Data.CardDebuff.Name);
 
 				// testing: with booster cards the card list shows; a win pauses, giving up returns to the editor with the level
 				Run("set " + EDITOR + "TestWithBoosterButton true", "click " + EDITOR + "OnTestLevel", "wait 3");
@@ -64,6 +74,14 @@ namespace TorvaTec.Tests
 				Assert.Equal(3, playfield.CityList.Count);
 				Assert.Single(playfield.AiPlayers); // its gear drawn on a fresh save, before any gear category is unlocked
 				Assert.True(GameUI.Instance.PlayingPanel.GetComponent<PlayingPanel>().CardsList.activeInHierarchy);
+				Assert.Equal(new[] { "Jammer", "Cleanse", "Wildcard", "Corrode" }, Cards("GameUI/PlayingPanel/CardsList"));
+
+				// a booster from the list takes effect on the own city, a debuff there is refused; both come back
+				human = playfield.CityList[0];
+				Run("drag GameUI/PlayingPanel/CardsList/Card1 " + At(human), "drag GameUI/PlayingPanel/CardsList/Card3 " + At(human), "wait 1");
+				Assert.Equal("Cleanse", human.Data.CardBooster.Name);
+				Assert.Null(human.Data.CardDebuff);
+				Assert.Equal(Vector3.zero, Commands.Find("GameUI/PlayingPanel/CardsList/Card3").transform.localPosition);
 				Run("key W", "wait 1");
 				Assert.Equal(Game.STATE_PAUSED, State);
 				Run("click GameUI/PausePanel/BottomNavigation/GiveUp", "wait 1");
@@ -71,6 +89,11 @@ namespace TorvaTec.Tests
 				Assert.Equal("J17 Test", playfield.LevelName);
 				Assert.Equal(new[] { 1, 2, 0 }, playfield.CityList.Select(_c => _c.Owner.Id));
 			}
+		}
+
+		private static string[] Cards(string _list)
+		{
+			return Commands.Find(_list).GetComponentsInChildren<PlayCardHandler>().Select(_c => _c.CardData.Name).ToArray();
 		}
 
 		private static string[] Clicks(params string[] _buttons)

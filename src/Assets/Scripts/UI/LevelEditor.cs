@@ -59,6 +59,7 @@ namespace TorvaTec.UI
     private Node m_oldNode;
 
     private Vector2 m_startTouchPos;
+    private int m_cardPage;
 
     private SkywardFileBrowser m_fileBrowser;
     readonly string[] m_fileRequesterExtensions = { "bytes" };
@@ -262,6 +263,33 @@ namespace TorvaTec.UI
       if(Cards.activeSelf)
       {
         BaseDataEdit.SetActive(false);
+        this.ShowCards(Cards);
+      }
+    }
+
+    public void OnBoosterScrollLeft()
+    {
+      this.ScrollCards(-1);
+    }
+
+    public void OnBoosterScrollRight()
+    {
+      this.ScrollCards(1);
+    }
+
+    /// <summary>
+    /// Fills the card slots below the list with the current page of the editor's cards
+    /// </summary>
+    /// <param name="_list">Cards of the editor or the test level's card list</param>
+    public void ShowCards(GameObject _list)
+    {
+      var cards = new List<CardData>(GachaManager.Instance.EditorCardPool.Values);
+      PlayCardHandler[] slots = _list.GetComponentsInChildren<PlayCardHandler>(true);
+      for(int i = 0; i < slots.Length; i++)
+      {
+        int index = m_cardPage * slots.Length + i;
+        slots[i].gameObject.SetActive(index < cards.Count);
+        slots[i].SetNextCard(index < cards.Count ? cards[index] : null);
       }
     }
 
@@ -455,6 +483,14 @@ namespace TorvaTec.UI
       ((Barrier)m_currentNode).Data.StartTime = (int)this.StartTimeSlider.value;
       ((Barrier)m_currentNode).Data.ChangeTime = (int)this.ChangeTimeSlider.value;
       ((Barrier)m_currentNode).NodeUI.BarrierProgress.MaxValue = ((Barrier)m_currentNode).Data.ChangeTime;
+    }
+
+    void ScrollCards(int _direction)
+    {
+      int slots = Cards.GetComponentsInChildren<PlayCardHandler>(true).Length;
+      int pages = (GachaManager.Instance.EditorCardPool.Count + slots - 1) / slots;
+      m_cardPage = (m_cardPage + _direction + pages) % pages;
+      this.ShowCards(Cards);
     }
 
     bool CheckNodeCollision(GameObject _node, Vector3 _pos)

@@ -177,6 +177,7 @@ namespace TorvaTec.UI
 			bool isTestLevel = Game.Instance.GameFsm.GetState() == Game.STATE_TEST_LEVEL;
 			bool withBooster = GameUI.Instance.LevelEditPanel.GetComponent<LevelEditor>().TestWithBooster;
 			CardsList.SetActive(isTestLevel && withBooster);
+			if (CardsList.activeSelf) { GameUI.Instance.LevelEditPanel.GetComponent<LevelEditor>().ShowCards(CardsList); }
         }
 
         private void OnSpawnNewCard()

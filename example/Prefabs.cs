@@ -171,6 +171,9 @@ namespace TorvaTec.Example
 				"CategoryLocks", categories, "GearCatergoryIcon", categories, "GearCategoryCounter", categories, "GearRarities", rarities, "GearIcon", rarities,
 				"GearIconRarity", rarities, "GearRarityCounterBG", rarities, "GearRaritySelection", rarities, "GearRarityCounter", rarities);
 			panel.gameObject.AddComponent<CanvasGroup>();
+			ToggleGroup categoryGroup = panel.gameObject.AddComponent<ToggleGroup>();
+			ToggleGroup rarityGroup = panel.gameObject.AddComponent<ToggleGroup>();
+			rarityGroup.allowSwitchOff = true;
 			for (int i = 0; i < categories; i++)
 			{
 				GameObject category = panel.GearCategories[i];
@@ -180,13 +183,16 @@ namespace TorvaTec.Example
 				Make.Move(category.transform, panel.CategoryLocks[i], panel.GearCatergoryIcon[i], panel.GearCategoryCounter[i]);
 				Toggle toggle = Make.Control<Toggle>(category.transform);
 				toggle.isOn = i == 0;
+				toggle.group = categoryGroup;
 				Make.On(toggle, panel, "OnChangeCategory", i.ToString());
 			}
 			for (int i = 0; i < rarities; i++)
 			{
 				GameObject rarity = panel.GearRarities[i];
 				Make.Move(rarity.transform, panel.GearIcon[i], panel.GearIconRarity[i], panel.GearRarityCounterBG[i], panel.GearRaritySelection[i], panel.GearRarityCounter[i]);
-				Make.On(Make.Control<Toggle>(rarity.transform), panel, "OnChangeRarity", i.ToString());
+				Toggle toggle = Make.Control<Toggle>(rarity.transform);
+				toggle.group = rarityGroup;
+				Make.On(toggle, panel, "OnChangeRarity", i.ToString());
 			}
 			Make.Button(panel.transform, "Shop", panel, "OnOpenShop");
 		}

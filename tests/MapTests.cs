@@ -1,6 +1,7 @@
 using System.Linq;
 using TorvaTec.UI;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace TorvaTec.Tests
@@ -101,6 +102,7 @@ namespace TorvaTec.Tests
 			Assert.True(gear.CategoryLocks[1].activeSelf);
 			Run("click " + MAP + "GearSelection/GearCategories1", "wait 0.5");
 			Assert.Equal("Defense Kit<sprite=0> 4 to unlock!", Map.ToolTip.Text.text);
+			Assert.False(gear.GearCategories[0].GetComponent<Toggle>().isOn);
 			Run("click " + MAP + "GearSelection/GearCategories0", "longtap " + MAP + "GearSelection/GearRarities0");
 			Assert.True(Map.GearCardToolTip.gameObject.activeSelf);
 			Assert.Equal(GachaManager.Instance.GearPool[1].Name, Map.GearCardToolTip.HeaderName.text);
@@ -127,10 +129,21 @@ namespace TorvaTec.Tests
 			Run("click GameUI/ShopPanel/ShowAd", "wait 3");
 			OkReward("GameUI/ShopPanel/");
 			int rewarded = Data.GearsRewarded.Single();
+			Data.AddGear(1);
 			Run("click GameUI/ShopPanel/BottomNavigation/Back", "wait 3");
 			Assert.True(Map.GearSelectionMode);
 			Assert.Empty(Data.GearsRewarded);
 			Assert.Equal(1, (int)Data.Gears[rewarded]);
+
+			const string RARITY = "click " + MAP + "GearSelection/GearRarities";
+			Run(RARITY + "0", RARITY + "1", RARITY + "0");
+			Assert.False(gear.GearRarities[1].GetComponent<Toggle>().isOn);
+			Assert.Equal(1, gear.SelectedGearData.Id);
+			Run(RARITY + "0");
+			Assert.Null(gear.SelectedGearData);
+			Assert.DoesNotContain(gear.GearRarities, _r => _r.GetComponent<Toggle>().isOn);
+			Run(RARITY + "1", "click " + MAP_NAV + "0", "wait 1");
+			Assert.Equal(rewarded, Game.Instance.Player.CurrentGear.Id);
 		}
 	}
 }

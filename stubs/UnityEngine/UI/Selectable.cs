@@ -33,9 +33,25 @@ namespace UnityEngine.UI
 		public class ToggleEvent : UnityEvent<bool> { }
 
 		private bool m_IsOn = true;
+		private ToggleGroup m_Group;
 
 		public ToggleEvent onValueChanged = new ToggleEvent();
 
+		public ToggleGroup group
+		{
+			get { return m_Group; }
+			set
+			{
+				if (m_Group != null) { m_Group.UnregisterToggle(this); }
+				m_Group = value;
+				if (m_Group == null) { return; }
+				m_Group.RegisterToggle(this);
+				if (m_IsOn) { m_Group.NotifyToggleOn(this); }
+			}
+		}
+
+		// in a group: turning on turns the others off first; the last one on stays on (its event fires
+		// again) unless the group allows switch-off
 		public bool isOn
 		{
 			get { return m_IsOn; }
@@ -43,7 +59,12 @@ namespace UnityEngine.UI
 			{
 				if (m_IsOn == value) { return; }
 				m_IsOn = value;
-				onValueChanged.Invoke(value);
+				if (m_Group != null && (m_IsOn || (!m_Group.allowSwitchOff && !m_Group.AnyTogglesOn())))
+				{
+					m_IsOn = true;
+					m_Group.NotifyToggleOn(this);
+				}
+				onValueChanged.Invoke(m_IsOn);
 			}
 		}
 

@@ -20,7 +20,7 @@ namespace TorvaTec.Tests
 		{
 			ToMainMenu();
 			Run("click GameUI/MainMenuPanel/BottomNavigation/Start", "wait 1");
-			Assert.Equal("0/28", Map.StarsLabel.text);
+			Assert.Equal("0/40", Map.StarsLabel.text);
 			Assert.Equal(0f, Map.ShopBar.alpha);
 			Assert.True(Active(GALAXIES + "[0]/Buttons1/Lock1"));
 			Run("click " + GALAXIES + "[0]/Buttons1", "wait 0.5");
@@ -39,7 +39,7 @@ namespace TorvaTec.Tests
 			Assert.False(Active(GALAXIES + "[1]/Buttons0/Lock0"));
 			Assert.False(Active(GALAXIES + "[0]/Buttons1/Lock1"));
 			Assert.Equal(1, Map.ActiveGalaxy);
-			Assert.Equal("10/28", Map.StarsLabel.text);
+			Assert.Equal("10/40", Map.StarsLabel.text);
 			Assert.Equal("50", Map.CurrencyLabel.text);
 			Assert.Equal(1f, Map.ShopBar.alpha);
 			Run("click " + GALAXIES + "[1]/Buttons1", "wait 0.5");
@@ -56,6 +56,10 @@ namespace TorvaTec.Tests
 			Assert.Equal(3, Map.PlanetSystem.Planets[0].Stars.Count(_s => _s.gameObject.activeSelf));
 			Run("click " + MAP + "GalaxySelection/SystemArrowRight", "wait 2");
 			Assert.Equal(1, Map.ActiveGalaxy);
+			Run("click " + MAP + "GalaxySelection/SystemArrowRight", "wait 2", "click " + GALAXIES + "[2]/Buttons3", "wait 0.5");
+			Assert.Equal(2, Map.ActiveGalaxy);
+			Assert.False(Map.SystemArrowRight.GetComponent<UnityEngine.UI.Button>().interactable);
+			Assert.Equal("Collect <sprite=0> 24 to unlock that system!", Map.ToolTip.Text.text);
 
 			Run("click " + MAP + "ShopBar", "wait 1");
 			Assert.Equal(Game.STATE_SHOP, State);

@@ -58,7 +58,7 @@ namespace TorvaTec.Tests
 			Assert.Equal(1, Map.ActiveGalaxy);
 			Run("click " + MAP + "GalaxySelection/SystemArrowRight", "wait 2", "click " + GALAXIES + "[2]/Buttons3", "wait 0.5");
 			Assert.Equal(2, Map.ActiveGalaxy);
-			Assert.False(Map.SystemArrowRight.GetComponent<UnityEngine.UI.Button>().interactable);
+			Assert.False(Map.SystemArrowRight.GetComponent<Button>().interactable);
 			Assert.Equal("Collect <sprite=0> 24 to unlock that system!", Map.ToolTip.Text.text);
 
 			Run("click " + MAP + "ShopBar", "wait 1");

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using TorvaTec.Example;
@@ -31,7 +32,17 @@ namespace TorvaTec.Tests
 			Assert.Equal(new[] { 1, 2, 0 }, playfield.CityList.Select(_c => _c.Owner.Id));
 			Assert.Equal(1150f, Camera.main.WorldToScreenPoint(human.Position).y, 0);
 			Run("tap 300,1150", "click " + EDITOR + "OnBaseDataEdit", "set " + EDITOR + "BaseDataEdit/SliderAttack 8", "set " + EDITOR + "ValueSlider 20");
-			Run("tap 540,1250", "set " + EDITOR + "DynamicBarrierButton true", "set " + EDITOR + "ChangeTimeSlider 20", "set " + EDITOR + "StartTimeSlider 5");
+
+			// the neutral city, without a virus slider, keeps its viruses; a barrier's base values change without an error
+			Run("tap 540,960", "set " + EDITOR + "BaseDataEdit/SliderDefense 6");
+			Assert.Equal(50f, playfield.CityList[2].Container.VirusCount);
+			StringWriter log = new StringWriter();
+			TextWriter output = Console.Out;
+			Console.SetOut(log);
+			Run("tap 540,1250", "set " + EDITOR + "BaseDataEdit/SliderDefense 2");
+			Console.SetOut(output);
+			Assert.DoesNotContain("Exception", log.ToString());
+			Run("set " + EDITOR + "DynamicBarrierButton true", "set " + EDITOR + "ChangeTimeSlider 20", "set " + EDITOR + "StartTimeSlider 5");
 			Run("click " + EDITOR + "TutorialButton", "click " + EDITOR + "ConquerNeutralsButton", "click " + EDITOR + "NameInput/ChangeNameButton",
 				"set " + EDITOR + "NameInput/InputField J17 Test");
 

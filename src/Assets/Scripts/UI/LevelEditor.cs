@@ -467,6 +467,11 @@ namespace TorvaTec.UI
 
     void ChangeVirusSlider()
     {
+      if(!this.ValueSlider.gameObject.activeSelf)
+      {
+        return;
+      }
+
       this.ValueSliderText.text = "" + (int)this.ValueSlider.value + "/" + this.ValueSlider.maxValue;
       ((City)m_currentNode).Container.VirusCount = (int)this.ValueSlider.value;
     }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using TorvaTec.UI;
 using UnityEngine;
@@ -19,7 +20,12 @@ namespace TorvaTec.Tests
 		public void J5_PlanetMapGalaxiesSystemsLocksAndShopBar()
 		{
 			ToMainMenu();
+			// on a device with a comma as decimal separator the sizes read as written
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 			Run("click GameUI/MainMenuPanel/BottomNavigation/Start", "wait 1");
+			CultureInfo.CurrentCulture = culture;
+			Assert.Equal(1.2f, Map.PlanetSystem.PlanetDatabase[2].Size);
 			Assert.Equal("0/40", Map.StarsLabel.text);
 			Assert.Equal(0f, Map.ShopBar.alpha);
 			Assert.True(Active(GALAXIES + "[0]/Buttons1/Lock1"));

@@ -2,6 +2,7 @@ using DarkTonic.MasterAudio;
 using DG.Tweening;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using TMPro;
 using UnityEngine;
 using Vectrosity;
@@ -180,7 +181,7 @@ namespace TorvaTec.UI
 			_data.Name = _fileData[DATA_NAME].Trim();
 			_data.SystemOrGalaxy = int.Parse(_fileData[DATA_SYSTEM_OR_GALAXY].Trim());
 			_data.Stars = int.Parse(_fileData[DATA_STARS].Trim());
-			_data.Size = float.Parse(_fileData[DATA_SIZE].Trim());
+			_data.Size = float.Parse(_fileData[DATA_SIZE].Trim(), CultureInfo.InvariantCulture);
 			_data.Model = int.Parse(_fileData[DATA_MODEL].Trim());
 			_data.Material = int.Parse(_fileData[DATA_MATERIAL].Trim());
 			_data.Difficulties = int.Parse(_fileData[DATA_DIFFICULTIES].Trim());

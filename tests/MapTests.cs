@@ -137,6 +137,10 @@ namespace TorvaTec.Tests
 			Assert.Equal(Game.STATE_SHOP, State);
 
 			Run("click GameUI/ShopPanel/ShowAd", "wait 3");
+			// the won gear's cards, shown again while they fade out, stay
+			const string WON = "set GameUI/ShopPanel/ShopGearRewardSmall/Gear/gear_0 ";
+			Run(WON + "true", "wait 0.5", "tap 10 10", WON + "false", WON + "true", "wait 0.5");
+			Assert.True(Map.GearCardToolTip.gameObject.activeSelf);
 			OkReward("GameUI/ShopPanel/");
 			int rewarded = Data.GearsRewarded.Single();
 			Data.AddGear(1);

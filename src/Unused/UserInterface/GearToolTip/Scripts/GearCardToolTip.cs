@@ -25,6 +25,7 @@ namespace TorvaTec
 
         private readonly List<CardData> m_cardDataList = new List<CardData>();
         private CanvasGroup m_canvasGroup;
+        private Tween m_tapSubscription;
 
         public void Show( GearData _gearData , Vector3 _position )
         {
@@ -64,6 +65,7 @@ namespace TorvaTec
 
 
             gameObject.SetActive( true );
+            m_canvasGroup.DOKill();
             m_canvasGroup.alpha = 0.0f;
             m_canvasGroup.DOFade( 1.0f , 0.25f );
 
@@ -91,7 +93,7 @@ namespace TorvaTec
 
         private void OnEnable( )
         {
-            DOVirtual.DelayedCall(0.25f , () =>
+            m_tapSubscription = DOVirtual.DelayedCall(0.25f , () =>
             {
                 EasyTouch.On_SimpleTap += OnSimpleTap;
             } , true);
@@ -99,6 +101,7 @@ namespace TorvaTec
 
         private void OnDisable( )
         {
+            m_tapSubscription.Kill();
             EasyTouch.On_SimpleTap -= OnSimpleTap;
         }
 

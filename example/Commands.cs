@@ -244,7 +244,7 @@ namespace TorvaTec.Example
 			return new PointerEventData { position = _position, pressPosition = _position, pointerPress = _go, pointerDrag = _go };
 		}
 
-		// the event goes to the handlers of the nearest object, from _go up, that has any (as ExecuteEvents.ExecuteHierarchy)
+		// the event goes to the handlers of the nearest object, from _go up, that has any active and enabled (as ExecuteEvents.ExecuteHierarchy)
 		private static void Send<T>(GameObject _go, PointerEventData _data, Action<T, PointerEventData> _call) where T : class, IEventSystemHandler
 		{
 			for (Transform t = _go == null ? null : _go.transform; t != null; t = t.parent)
@@ -254,15 +254,20 @@ namespace TorvaTec.Example
 				{
 					continue;
 				}
+				bool handled = false;
 				foreach (T handler in handlers)
 				{
 					Behaviour behaviour = handler as Behaviour;
 					if (behaviour == null || behaviour.isActiveAndEnabled)
 					{
 						_call(handler, _data);
+						handled = true;
 					}
 				}
-				return;
+				if (handled)
+				{
+					return;
+				}
 			}
 		}
 

@@ -49,6 +49,7 @@ namespace TorvaTec.UI
 
         public      void OnButton( string _result )
         {
+            if ( m_fadeOutTween != null ) return;
             MasterAudio.PlaySoundAndForget("ui_button");
             m_action.Invoke(_result);
             Hide();

@@ -20,7 +20,7 @@ namespace TorvaTec.UI
 			}
 
 			Target = Instantiate(Prefab);
-			Target.transform.SetParent(Parent ?? this.transform, false);
+			Target.transform.SetParent(Parent != null ? Parent : this.transform, false);
 		}
 	}
 }

@@ -112,12 +112,11 @@ namespace TorvaTec.UI
 			Image img = Selected.GetComponent<Image>();
 			img.color = new Color32(255, 255, 255, 255);
 
-			m_planetSelectionMarker = DOTween.Sequence();
-
 			Selected.SetActive(_selected);
 
 			if (_selected)
 			{
+				m_planetSelectionMarker = DOTween.Sequence();
 				m_planetSelectionMarker.Append(img.DOFade(0f, 0.5f).From());
 				m_planetSelectionMarker.Insert(0f, Selected.transform.DOLocalRotate(new Vector3(0f, 0f, 45f), 0.25f, RotateMode.Fast).From());
 				m_planetSelectionMarker.Insert(0f, Selected.transform.DOScale(1.25f, 0.5f).From().SetEase(Ease.OutBounce));

@@ -18,6 +18,11 @@ namespace TorvaTec
 
         public void Init( bool _galaxy, float _delay, Sprite _icon, Action _callback = null )
         {
+            if ( m_unlockedSequence != null )
+            {
+                m_unlockedSequence.Kill( true );
+            }
+
             UnlockedGalaxy.SetActive( _galaxy );
             UnlockedGear.SetActive( !_galaxy );
 

@@ -153,10 +153,10 @@ public class ScrollRectSnap : MonoBehaviour, IEventSystemHandler, IDragHandler, 
 
     private void CalculateScrollPositions()
     {
+        m_scrollPositions.Clear();
+
         if (List.childCount <= 0)
             return;
-
-        m_scrollPositions.Clear();
 
         int iterations = (int)(GetScrollRange() / CellSize);
         for (int i = 0; i <= iterations; i++)

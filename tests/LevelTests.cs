@@ -118,6 +118,10 @@ namespace TorvaTec.Tests
 			Run("drag " + At(own) + " " + At(neutral));
 			Assert.Equal("Take Over", Status.StatusBarHeader.text);
 			Assert.True(own.ConnectionHandler.HasConnectionTo(neutral));
+			// a city held at once after it shows its status until released
+			Run("longtap " + At(own));
+			Assert.True(Status.StatusBarPanel.gameObject.activeSelf);
+			Assert.Equal("Node Status", Status.StatusBarHeader.text);
 			Until(() => neutral.Owner == own.Owner, 60f);
 			Assert.Same(own.Owner, neutral.Owner);
 			Assert.True(own.Container.VirusCount < own.Data.Space);

@@ -125,6 +125,11 @@ namespace TorvaTec.UI
 
 		private void TrackLevelLost()
 		{
+			if (Game.Instance.PlanetData == null)
+			{
+				return;
+			}
+
 			var gearId = -1;
 			if (Game.Instance.Player.CurrentGear != null)
 			{

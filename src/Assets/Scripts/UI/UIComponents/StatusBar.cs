@@ -87,7 +87,7 @@ namespace TorvaTec
                 }
             }
 
-            StatusBarPanel.DOKill();
+            StatusBarPanel.GetComponent<CanvasGroup>().DOKill();
 
             if ( _fadeIn )
             {

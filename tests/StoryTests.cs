@@ -35,6 +35,16 @@ namespace TorvaTec.Tests
 			Run("click GameUI/PlanetSelectionPanel/BottomNavigation/Button0", "wait 1", "click GameUI/MainMenuPanel/BottomNavigation/Start", "wait 1");
 			Assert.Equal(Game.STATE_PLANET_SELECTION, State);
 			Assert.False(dialog.gameObject.activeSelf);
+
+			// a first line with both commanders sliding in is told once, then the next line
+			var both = new TorvaTec.Story.DialogData(9);
+			both.AddDialogLine(new[] { "9", "0", "1", "L", "We both arrive." });
+			both.AddDialogLine(new[] { "9", "0", "1", "R", "And I answer." });
+			GameUI.Instance.ShowDialog(both);
+			Run("wait 3");
+			Assert.Equal("We both arrive.", dialog.TextFieldLeft.text);
+			Run("tap 10 10", "wait 3");
+			Assert.Equal("And I answer.", dialog.TextFieldRight.text);
 		}
 
 		[Fact]

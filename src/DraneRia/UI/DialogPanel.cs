@@ -106,6 +106,11 @@ namespace TorvaTec.UI
             AdvanceDialog();
         }
 
+        private void OnDestroy()
+        {
+            EasyTouch.On_SimpleTap -= OnSimpleTap;
+        }
+
         private void ShowDialogLine()
         {
             if (m_currentLine.Commander1 >= 0)
@@ -167,7 +172,7 @@ namespace TorvaTec.UI
         {
             if(m_currentLine.Text == string.Empty)
             {
-                TextBoxLeft.SetActive(false);
+                (m_currentLine.SideLeft ? TextBoxLeft : TextBoxRight).SetActive(false);
                 m_currentLineIndex++;
                 return;
             }
@@ -221,7 +226,10 @@ namespace TorvaTec.UI
                 _commander.transform.localPosition = _left ? m_commanderStartLeftPos : m_commanderStartRightPos;
                 _commander.transform.DOLocalMove(_left ? m_commanderLeftPos : m_commanderRightPos, 0.5f).OnComplete(() =>
                 {
-                    _callback();
+                    if (_speaking)
+                    {
+                        _callback();
+                    }
                 });
             }
 

@@ -18,7 +18,7 @@ namespace TorvaTec
         private static GameCamera m_instance;
         public static GameCamera Instance
         {
-            get { return m_instance ?? (m_instance = FindObjectOfType<GameCamera>()); }
+            get { return m_instance != null ? m_instance : (m_instance = FindObjectOfType<GameCamera>()); }
         }
 
 
@@ -69,23 +69,23 @@ namespace TorvaTec
 			{
 				if (Input.GetKeyUp(KeyCode.Keypad1) || Input.GetKeyUp(KeyCode.Alpha1))
 				{
-					m_smoothCamDistance = CameraDistance = ZOOM_STEP1_DISTANCE;
+					CameraDistance = ZOOM_STEP1_DISTANCE;
 				}
 				
 				if (Input.GetKeyUp(KeyCode.Keypad2) || Input.GetKeyUp(KeyCode.Alpha2))
 				{
-					m_smoothCamDistance = CameraDistance = ZOOM_STEP2_DISTANCE;
+					CameraDistance = ZOOM_STEP2_DISTANCE;
 				}
 				
 				if (Input.GetKeyUp(KeyCode.Keypad3) || Input.GetKeyUp(KeyCode.Alpha3))
 				{
-					m_smoothCamDistance = CameraDistance = ZOOM_STEP3_DISTANCE;
+					CameraDistance = ZOOM_STEP3_DISTANCE;
 				}
 				
 				if (Input.GetKeyUp(KeyCode.Return))
 				{
 					newOffset.Set(0.0f, 0.0f, 0.0f);
-					CameraDistance = m_smoothCamDistance = m_levelDistance;
+					CameraDistance = m_levelDistance;
 				}
 				
 				if (Input.GetKey(KeyCode.LeftArrow))

@@ -46,7 +46,7 @@ namespace TorvaTec.UI
         #endregion members
 
         #region properties
-        public static GameUI Instance => m_instance ?? (m_instance = FindObjectOfType<GameUI>());
+        public static GameUI Instance => m_instance != null ? m_instance : (m_instance = FindObjectOfType<GameUI>());
         #endregion properties
 
         #region Unity Callbacks

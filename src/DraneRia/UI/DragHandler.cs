@@ -51,7 +51,7 @@ namespace TorvaTec.UI
 
             if (Game.Instance.IsPlaying())
             {
-                transform.DORotate(m_endRotation, ROTATION_DURATION, RotateMode.LocalAxisAdd).SetId("rotateIcon");
+                transform.DORotate(m_endRotation, ROTATION_DURATION, RotateMode.LocalAxisAdd).SetId(this);
             }
         }
 
@@ -81,6 +81,11 @@ namespace TorvaTec.UI
             if (Physics.Raycast(ray, out hitInfo))
             {
                 hitInfo.transform.gameObject.SendMessageUpwards("OnDroppedTrigger", gameObject, SendMessageOptions.DontRequireReceiver);
+
+                if (!MessageDelivered)
+                {
+                    ResetPosition();
+                }
             }
             else
             {
@@ -142,10 +147,10 @@ namespace TorvaTec.UI
 
         private void ResetDragHandler()
         {
-            DOTween.Kill("rotateIcon", false);
-            DOTween.Pause("scaleFrame");
+            DOTween.Kill(this, false);
             if (m_frame != null)
             {
+                m_frame.DOKill();
                 m_frame.localScale = new Vector3(1, 1, 1);
             }
             transform.localEulerAngles = m_startRotation;

@@ -65,7 +65,7 @@ namespace TorvaTec
         {
             if(m_fadeTweener != null)
             {
-                m_fadeTweener.Kill(true);
+                m_fadeTweener.Kill();
             }
 
             m_fadingOut = !_fadeIn;

@@ -54,6 +54,7 @@ namespace TorvaTec
 		private int m_pieChartCounter;
 		private CardData m_currentCard;
 		private Tween m_delayedTween;
+		private Tween m_delayedHide;
 		private float m_changeFlickerTime;
         #endregion
 
@@ -90,6 +91,7 @@ namespace TorvaTec
 		{
 			m_delayedTween.Kill();
 			m_delayedTween = null;
+			m_delayedHide.Kill();
 		}
 
 		public void FadePieChart(bool _fadeIn)
@@ -303,6 +305,7 @@ namespace TorvaTec
                 return;
             }
 
+            m_delayedTween.Kill();
             m_delayedTween = DOVirtual.DelayedCall(_delay, () => {
                 ShowCard(m_node.Data.CardBooster, _duration);
             });
@@ -320,6 +323,7 @@ namespace TorvaTec
                 return;
             }
 
+            m_delayedTween.Kill();
             m_delayedTween = DOVirtual.DelayedCall(_delay, () => {
                 ShowCard(m_node.Data.CardDebuff, _duration);
             });
@@ -337,6 +341,7 @@ namespace TorvaTec
                 return;
             }
 
+            m_delayedTween.Kill();
             m_delayedTween = DOVirtual.DelayedCall(_delay, () =>
             {
                 ShowCard(m_node.Data.CardUpgrade, _duration);
@@ -412,6 +417,12 @@ namespace TorvaTec
 				return;
 			}
 
+			if (m_cardFadeOut != null)
+			{
+				m_cardFadeOut.Kill();
+				m_cardFadeOut = null;
+			}
+
 			Card.gameObject.SetActive(true);
 			Card.DOFade(1.0f, 0.25f);
 
@@ -426,9 +437,10 @@ namespace TorvaTec
 			SetImageSize(CardFill, SIZE_FACTOR);
 			SetImageSize(CardIcon, 1.0f);
 
+			m_delayedHide.Kill();
 			if (_duration > 0.0f)
 			{
-				DOVirtual.DelayedCall(_duration, HideCard);
+				m_delayedHide = DOVirtual.DelayedCall(_duration, HideCard);
 			}
 		}
 

@@ -106,7 +106,13 @@ namespace TorvaTec.Tests
 		public void J8_LevelPlay_LinksTakesOverAttacksCutsAndZooms()
 		{
 			ToMainMenu();
+			TextWriter output = Console.Out;
+			var log = new StringWriter();
+			Console.SetOut(log);
 			PlayTutorial();
+			Console.SetOut(output);
+			// the cities' bases land and unfold without a failing tween
+			Assert.DoesNotContain("tween killed", log.ToString());
 			Assert.Equal("Tutorial1", Field.LevelName);
 			Assert.Single(Field.Terrains, _t => _t.activeSelf);
 			Assert.Single(Field.AiPlayers);

@@ -191,7 +191,8 @@ namespace TorvaTec
 			Thrusters.SetActive( false );
 
 			m_thruster = Thrusters.GetComponent<ParticleSystem>();
-			m_sparks = Thrusters.GetComponentInChildren<ParticleSystem>();
+			ParticleSystem[] thrusterSystems = Thrusters.GetComponentsInChildren<ParticleSystem>( true );
+			m_sparks = thrusterSystems[ thrusterSystems.Length - 1 ];
 		}
 
 		private void LandNode()
@@ -207,7 +208,7 @@ namespace TorvaTec
 			float landTime = LandingDuration + Random.Range( -0.5f, 0.5f );
 			float timeUntilUnfold = landTime / 2f;
 
-			DOVirtual.DelayedCall( 1f, () => Unfold( timeUntilUnfold ), false );
+			DOVirtual.DelayedCall( timeUntilUnfold, () => Unfold(), false );
 
 			m_landing = DOTween.Sequence();
 

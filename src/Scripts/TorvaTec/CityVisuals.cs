@@ -78,8 +78,9 @@ namespace TorvaTec
 
 		private void ShowOnce( GameObject _effect )
 		{
+			DOTween.Kill( _effect );
 			_effect.SetActive( true );
-			DOVirtual.DelayedCall( OneTimeEffectDuration, () => _effect.SetActive( false ) );
+			DOVirtual.DelayedCall( OneTimeEffectDuration, () => _effect.SetActive( false ) ).SetId( _effect );
 		}
 	}
 }

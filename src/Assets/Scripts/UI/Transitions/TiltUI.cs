@@ -37,7 +37,7 @@ namespace TorvaTec.UI
 
             m_targetRotation = m_initialRotation * Quaternion.Euler( m_centerOffset.y * Amplitude, -m_centerOffset.x * Amplitude, 0.0f );
 
-            Quaternion rotation = Quaternion.Lerp( m_targetRotation, UIRoot.rotation, Smoothing * Time.deltaTime );
+            Quaternion rotation = Quaternion.Lerp( RotateInWorldSpace ? UIRoot.rotation : UIRoot.localRotation, m_targetRotation, Smoothing * Time.deltaTime );
 
             if ( RotateInWorldSpace )
             {

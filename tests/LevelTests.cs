@@ -106,7 +106,13 @@ namespace TorvaTec.Tests
 		public void J8_LevelPlay_LinksTakesOverAttacksCutsAndZooms()
 		{
 			ToMainMenu();
+			TextWriter output = Console.Out;
+			var log = new StringWriter();
+			Console.SetOut(log);
 			PlayTutorial();
+			Console.SetOut(output);
+			// the cities' bases land and unfold without a failing tween
+			Assert.DoesNotContain("tween killed", log.ToString());
 			Assert.Equal("Tutorial1", Field.LevelName);
 			Assert.Single(Field.Terrains, _t => _t.activeSelf);
 			Assert.Single(Field.AiPlayers);
@@ -118,6 +124,10 @@ namespace TorvaTec.Tests
 			Run("drag " + At(own) + " " + At(neutral));
 			Assert.Equal("Take Over", Status.StatusBarHeader.text);
 			Assert.True(own.ConnectionHandler.HasConnectionTo(neutral));
+			// a city held at once after it shows its status until released
+			Run("longtap " + At(own));
+			Assert.True(Status.StatusBarPanel.gameObject.activeSelf);
+			Assert.Equal("Node Status", Status.StatusBarHeader.text);
 			Until(() => neutral.Owner == own.Owner, 60f);
 			Assert.Same(own.Owner, neutral.Owner);
 			Assert.True(own.Container.VirusCount < own.Data.Space);

@@ -15,7 +15,7 @@ public class SaveGameManager : MonoBehaviour {
   #region properties
   public static SaveGameManager Instance { 
     get { 
-      return m_instance ?? (m_instance = FindObjectOfType<SaveGameManager>()); 
+      return m_instance != null ? m_instance : (m_instance = FindObjectOfType<SaveGameManager>()); 
     }
   }
   #endregion

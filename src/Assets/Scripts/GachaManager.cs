@@ -82,7 +82,7 @@ namespace TorvaTec
         {
             get
             {
-                return m_instance ?? (m_instance = FindObjectOfType<GachaManager>());
+                return m_instance != null ? m_instance : (m_instance = FindObjectOfType<GachaManager>());
             }
         }
 

@@ -13,7 +13,7 @@ namespace TorvaTec
 
 		public static InAppPurchasesManager Instance {
 			get {
-				return m_instance ?? ( m_instance = FindObjectOfType<InAppPurchasesManager>() );
+				return m_instance != null ? m_instance : ( m_instance = FindObjectOfType<InAppPurchasesManager>() );
 			}
 		}
 		#endregion

@@ -10,7 +10,7 @@ namespace TorvaTec
 
 		public static GraphicManager Instance {
 			get {
-				return m_instance ?? ( m_instance = FindObjectOfType<GraphicManager>() );
+				return m_instance != null ? m_instance : ( m_instance = FindObjectOfType<GraphicManager>() );
 			}
 		}
 

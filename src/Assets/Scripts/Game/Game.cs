@@ -60,7 +60,7 @@ namespace TorvaTec
 
 		public static Game Instance
 		{
-			get { return m_instance ?? (m_instance = FindObjectOfType<Game>()); }
+			get { return m_instance != null ? m_instance : (m_instance = FindObjectOfType<Game>()); }
 		}
 
 		[Range (0,4)]

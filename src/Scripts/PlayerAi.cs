@@ -245,8 +245,12 @@ namespace TorvaTec {
                 return false;
             }
 
-            _startCity.AiData.SupporterOf.Add(_endCity);
             _startCity.ConnectionHandler.AddConnection(_endCity);
+
+            if (_supporter && _startCity.ConnectionHandler.HasConnectionTo(_endCity)) {
+                _startCity.AiData.SupporterOf.Add(_endCity);
+            }
+
             m_actionPoints--;
 
             return true;
@@ -377,7 +381,7 @@ namespace TorvaTec {
                         Connection counterConn = IsAttackedBy(endCity, city);                        
                         
                         if (counterConn) {
-                            if (city.Data.Defense < conn.StartCity.Data.Attack || city.Data.Attack >= conn.StartCity.Data.Attack) {
+                            if (city.Data.Defense < endCity.Data.Attack || city.Data.Attack >= endCity.Data.Attack) {
                                 continue;
                             }
                         }
@@ -409,7 +413,7 @@ namespace TorvaTec {
                     continue;
                 }
 
-                if (city.Container.VirusCount > city.Data.Space * AiData.KeepPowerSafetyThreshold) {                    
+                if (city.Container.VirusCount > city.Data.Space * AiData.KeepPowerThreshold) {                    
                     City supportTarget = city.AiData.WeakestFriend;
 
                     if (supportTarget == null) {
@@ -470,7 +474,7 @@ namespace TorvaTec {
                     }
 
                     if (highestPriorityCity.Upgrade(cardData, m_data.Id)) {
-                        TryToUseCard(highestPriorityCity, cardData);
+                        UseCard(highestPriorityCity.Position, cardData);
                     }
                     break;
                 case CardData.TypeEnum.BOOSTER:
@@ -480,7 +484,7 @@ namespace TorvaTec {
                     }
 
                     if (highestPriorityCity.Boost(cardData, m_data.Id)) {
-                        TryToUseCard(highestPriorityCity, cardData);
+                        UseCard(highestPriorityCity.Position, cardData);
                     }
                     break;
             }
@@ -736,7 +740,7 @@ namespace TorvaTec {
                 }
 
                 foreach (City neutral in m_neutralList) {
-                    city.AiData.CityDistance = LORVIVIOLib.utility.Math.DistanceManhatten(city.X, city.Z, neutral.X, neutral.Z);
+                    neutral.AiData.CityDistance = LORVIVIOLib.utility.Math.DistanceManhatten(city.X, city.Z, neutral.X, neutral.Z);
                 }
 
                 m_neutralList.Sort(CityUtils.NEAREST_COMPARER);
@@ -803,7 +807,7 @@ namespace TorvaTec {
 
             conns = _ownCity.ConnectionHandler.ForeignConnections;
             foreach (Connection conn in conns) {
-                if (conn.EndCity.Owner.Id == _playerId) {
+                if (conn.StartCity.Owner.Id == _playerId) {
                     power += conn.StartCity.AiData.SupportPower;
                 }
             }
@@ -933,7 +937,7 @@ namespace TorvaTec {
                     }
 
                     if (m_defenseConnections.Count >= city.Data.MaxConnections) {
-                        return;
+                        break;
                     }
 
                     AddConnection(city, attackConn.StartCity, false);
@@ -973,7 +977,7 @@ namespace TorvaTec {
         }
 
         private bool UseBuffCardOnCity(City _city, bool _offensive) {
-            if (_city.Data.BoosterDuration < MIN_BOOSTER_DURATION) {
+            if (_city.Data.BoosterDuration >= MIN_BOOSTER_DURATION) {
                 return false;
             }
 
@@ -982,7 +986,7 @@ namespace TorvaTec {
         }
 
         private bool UseDebuffOnCity(City _city, bool _offensive) {
-            if (_city.Data.DebuffDuration < MIN_DEBUFF_DURATION) {
+            if (_city.Data.DebuffDuration >= MIN_DEBUFF_DURATION) {
                 return false;
             }
 

@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 namespace TorvaTec.Tests
 {
 	// The rules of play, on a level built in the editor and tested: own cities a (left top), b (right top),
-	// c (left bottom); neutral n between a and b, neutral m right of a dynamic barrier (10 s) right of c.
+	// c (left bottom); neutral n between a and b, neutral m right of a dynamic barrier (10 s) right of c. The AI's rules on
+	// levels of their own, built in the editor too.
 	public class PlayRuleTests : LevelPlay, IDisposable
 	{
 		private readonly FileGuard m_testLevel = new FileGuard(Level("TestLevel"));
@@ -35,6 +38,34 @@ namespace TorvaTec.Tests
 				Run("click " + EDITOR + "ConquerNeutralsButton");
 			}
 			Run("click " + EDITOR + "OnTestLevel", "wait 3");
+		}
+
+		// a level built in the editor, step by step: "PlayerN x,y" places a city, "On..." clicks, others set a slider of the
+		// city placed last; tested, its AI players dealt no cards, until their first decision is past
+		private void AiLevel(params string[] _steps)
+		{
+			ToMainMenu();
+			Run("click GameUI/MainMenuPanel/BottomNavigation/Editor", "wait 1");
+			foreach (string step in _steps)
+			{
+				Run(step.StartsWith("Player") ? "drag " + EDITOR + "Nodes/" + step : step.StartsWith("On") ? "click " + EDITOR + step : "set " + EDITOR + step);
+			}
+			Run("click " + EDITOR + "OnTestLevel", "wait 0.5");
+			DealAi();
+			Run("wait 6");
+		}
+
+		// the AI players, in the order of their first cities, dealt the cards given ("Name:count,...") as the level deals
+		// their gear; each decides within 4 s
+		private static void DealAi(params string[] _cards)
+		{
+			List<PlayerData> players = Field.PlayerList.Values.Where(_p => _p.IsAi()).ToList();
+			for (int i = 0; i < players.Count; i++)
+			{
+				GearData gear = new GearData();
+				gear.ParseData(("0;Ai;;;0;0;" + (i < _cards.Length ? _cards[i] : "")).Split(';'));
+				Field.AiPlayers[i].Init(players[i], PlayerAi.AI_DIFF[Game.Instance.Planet], gear);
+			}
 		}
 
 		private static bool Connectable(City _start, City _end)
@@ -155,6 +186,65 @@ namespace TorvaTec.Tests
 			Run("wait 1");
 			Assert.Equal(Playfield.GAMESTATUS_LOST, Field.GameStatus);
 			Assert.Equal(Game.STATE_PAUSED, State);
+		}
+
+		[Fact]
+		public void Ai_CutsAnAttackThatACounteringCityOutweighs()
+		{
+			// the AI's city x (19 viruses, attack 0.5, defense 2) attacks the human's h (30 viruses), which counters
+			AiLevel("Player2 380,700", "ValueSlider 19", "OnBaseDataEdit", "BaseDataEdit/SliderAttack 2", "BaseDataEdit/SliderDefense 8", "Player1 540,700",
+				"ValueSlider 30");
+			City x = Field.CityList[0];
+			City h = Field.CityList[1];
+			x.ConnectionHandler.AddConnection(h);
+			Run("drag " + At(h) + " " + At(x));
+			Assert.True(x.ConnectionHandler.HasConnectionTo(h));
+
+			// x holds h's counter off without its link, and h's viruses are no support of x: the AI cuts the link
+			DealAi();
+			Run("wait 4.5");
+			Assert.False(x.ConnectionHandler.HasConnectionTo(h));
+			Assert.True(h.ConnectionHandler.HasConnectionTo(x));
+		}
+
+		[Fact]
+		public void Ai_DefendsEachAttackedCity()
+		{
+			// the AI's city x counters h1 and h2 (its two links) and is attacked by h3 too; its city y, far off, is attacked by h4
+			AiLevel("Player2 380,700", "Player1 220,700", "Player1 540,700", "Player1 380,850", "Player2 380,1300", "Player1 540,1300");
+			City x = Field.CityList[0];
+			City y = Field.CityList[4];
+			City h4 = Field.CityList[5];
+			Run("drag " + At(Field.CityList[1]) + " " + At(x), "drag " + At(Field.CityList[2]) + " " + At(x), "drag " + At(Field.CityList[3]) + " " + At(x),
+				"drag " + At(h4) + " " + At(y));
+			x.ConnectionHandler.AddConnection(Field.CityList[1]);
+			x.ConnectionHandler.AddConnection(Field.CityList[2]);
+
+			// x can counter no more, y still counters
+			DealAi();
+			Run("wait 4.5");
+			Assert.True(y.ConnectionHandler.HasConnectionTo(h4));
+		}
+
+		[Fact]
+		public void Ai_PlaysItsCardsOnAttackDefenseAndUpgrade()
+		{
+			// three AI players far apart: the aggressive one's full x beside the human's weak h, the balanced one's y attacked by
+			// the human's g, the defensive one's z alone with 10 viruses
+			AiLevel("Player2 150,650", "Player1 310,650", "ValueSlider 25", "Player3 770,650", "Player1 930,650", "Player4 540,1250", "ValueSlider 10");
+			City h = Field.CityList[1];
+			City y = Field.CityList[2];
+			City g = Field.CityList[3];
+			City z = Field.CityList[4];
+			Run("drag " + At(g) + " " + At(y));
+
+			// x attacks h with a debuff, y cuts g's attack by a defensive booster, z is filled once by its booster
+			DealAi("Corrode:1", "Jammer:1", "Refill:1");
+			Run("wait 4.5");
+			Assert.Equal("Corrode", h.Data.CardDebuff?.Name);
+			Assert.False(g.ConnectionHandler.HasConnectionTo(y));
+			Assert.True(z.Container.VirusCount < z.Data.Space);
+			Assert.All(Field.AiPlayers, _ai => Assert.Equal(0, _ai.GetNumCards()));
 		}
 	}
 }

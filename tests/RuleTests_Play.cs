@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -65,6 +66,15 @@ namespace TorvaTec.Tests
 			Run("wait 10");
 			Assert.True(Field.BarrierList[0].Closed);
 			Assert.False(C.ConnectionHandler.HasConnectionTo(M));
+
+			// a cut line retracts to its end even when its city's line speed changes meanwhile
+			Run("drag " + At(A) + " " + At(N), "wait 1");
+			Connection line = A.ConnectionHandler.Connections.First();
+			A.ConnectionHandler.CutConnection(line);
+			Run("wait 0.1");
+			Assert.True(A.Boost(Card("Overdrive"), 1));
+			Run("wait 5");
+			Assert.Equal(Connection.STATE_KILLED, line.GetState());
 		}
 
 		[Fact]

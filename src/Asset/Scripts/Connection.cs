@@ -297,8 +297,8 @@ namespace TorvaTec {
 
     // restarts the running line tween with the current line speed
     public void ResetConnectionSpeed() {
-      if (m_lineTween == null) {
-        // connection is already established or being killed
+      if (m_lineTween == null || m_lineFsm.GetState() == STATE_BEING_KILLED || IsBeingCountered()) {
+        // connection is already established, being killed or holding its counter point
         return;
       }
 

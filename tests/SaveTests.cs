@@ -35,9 +35,14 @@ namespace TorvaTec.Tests
 			Assert.Equal(10, (int)Data.NumStarsEarned);
 			Assert.True(Data.IntroWatched);
 
+			// PlayerPrefs keep the progress apart from the save file
 			saves.SaveToPlayerPrefs();
 			Assert.False(File.Exists(Path.Combine(m_saveFolder, "defaultFile.txt")));
-			Assert.Throws<FileNotFoundException>(() => saves.LoadFromPlayerPrefs());
+			Run("click GameUI/SettingsPanel/DebugPanel/ResetSaveGame");
+			Assert.Equal(0, (int)Data.SoftCurrency);
+			saves.LoadFromPlayerPrefs();
+			Assert.Equal(50, (int)Data.SoftCurrency);
+			Assert.Equal(10, (int)Data.NumStarsEarned);
 		}
 
 		[Fact]

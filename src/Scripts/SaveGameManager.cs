@@ -39,6 +39,7 @@ public class SaveGameManager : MonoBehaviour {
 		ES2Writer writer = ES2Writer.Create(SAVE_GAME_FILE);
 	  Game.Instance.Player.PersistentData.Save(writer);
 	  writer.Save(false);
+	  writer.Dispose();
   }
 
 	public bool LoadFromFile() {
@@ -47,21 +48,25 @@ public class SaveGameManager : MonoBehaviour {
 		}
 		ES2Reader reader = ES2Reader.Create(SAVE_GAME_FILE);
 		Game.Instance.Player.PersistentData.Load(reader);
+		reader.Dispose();
 		return true;
   }
 
 	public void SaveToPlayerPrefs() {
-		ES2Settings settings = new ES2Settings(ES2Settings.SaveLocation.File);
+		ES2Settings settings = new ES2Settings(ES2Settings.SaveLocation.PlayerPrefs);
 		ES2Writer writer = ES2Writer.Create(settings);
 		Game.Instance.Player.PersistentData.Save(writer);
 		GachaManager.Instance.SaveDrawPools(writer);
+		writer.Save(false);
+		writer.Dispose();
 	}
 
 	public void LoadFromPlayerPrefs() {
-		ES2Settings settings = new ES2Settings(ES2Settings.SaveLocation.File);
+		ES2Settings settings = new ES2Settings(ES2Settings.SaveLocation.PlayerPrefs);
 		ES2Reader reader = ES2Reader.Create(settings);
 		Game.Instance.Player.PersistentData.Load(reader);
 		GachaManager.Instance.LoadDrawPools(reader);
+		reader.Dispose();
 	}
 
   public IEnumerator SaveToWeb(ES2Writer _writer) {

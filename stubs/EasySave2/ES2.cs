@@ -1,4 +1,5 @@
-// Stand-in for Easy Save 2's ES2: file checks and where the stand-in's readers and writers find their data.
+// Stand-in for Easy Save 2's ES2: file checks and where the stand-in's readers and writers find their data
+// (PlayerPrefs: a folder PlayerPrefs in the data path, a file per key).
 using System.IO;
 using UnityEngine;
 
@@ -17,6 +18,11 @@ public static class ES2
 	internal static string FilePath(string _identifier)
 	{
 		return Path.IsPathRooted(_identifier) ? _identifier : Path.Combine(Application.persistentDataPath, _identifier);
+	}
+
+	internal static string PlayerPrefsPath(string _identifier)
+	{
+		return Path.Combine(Application.persistentDataPath, "PlayerPrefs", _identifier);
 	}
 
 	internal static byte[] LoadResource(string _identifier)

@@ -1,4 +1,4 @@
-// Stand-in for Easy Save 2's ES2Reader: typed sequential reading from a file, from Resources or from bytes.
+// Stand-in for Easy Save 2's ES2Reader: typed sequential reading from a file, from PlayerPrefs, from Resources or from bytes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,6 +37,13 @@ public class ES2Reader : IDisposable
 					throw new FileNotFoundException("ES2: no file " + path);
 				}
 				return new ES2Reader(File.ReadAllBytes(path));
+			case ES2Settings.SaveLocation.PlayerPrefs:
+				string key = ES2.PlayerPrefsPath(_identifier);
+				if (!File.Exists(key))
+				{
+					throw new FileNotFoundException("ES2: no PlayerPrefs key " + _identifier);
+				}
+				return new ES2Reader(File.ReadAllBytes(key));
 			case ES2Settings.SaveLocation.Resources:
 				return new ES2Reader(ES2.LoadResource(_identifier));
 			default:

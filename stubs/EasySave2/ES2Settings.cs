@@ -4,6 +4,7 @@ public class ES2Settings
 	public enum SaveLocation
 	{
 		File,
+		PlayerPrefs,
 		Memory,
 		Resources
 	}

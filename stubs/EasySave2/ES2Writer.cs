@@ -1,4 +1,4 @@
-// Stand-in for Easy Save 2's ES2Writer: typed sequential writing to memory, then to a file on Save.
+// Stand-in for Easy Save 2's ES2Writer: typed sequential writing to memory, then to a file or PlayerPrefs on Save.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,6 +69,11 @@ public class ES2Writer : IDisposable
 					Directory.CreateDirectory(folder);
 				}
 				File.WriteAllBytes(path, stream.ReadAllBytes());
+				break;
+			case ES2Settings.SaveLocation.PlayerPrefs:
+				string key = ES2.PlayerPrefsPath(m_identifier);
+				Directory.CreateDirectory(Path.GetDirectoryName(key));
+				File.WriteAllBytes(key, stream.ReadAllBytes());
 				break;
 			case ES2Settings.SaveLocation.Resources:
 				throw new NotSupportedException("ES2Writer: Resources are read-only");

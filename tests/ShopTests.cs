@@ -80,9 +80,14 @@ namespace TorvaTec.Tests
 			Assert.Contains(Data.GearsRewarded, _id => GachaManager.Instance.GearPool[_id].Rarity >= 2);
 			OkReward(PAID);
 			Data.ClearGearsRewarded();
+			// draws still pending open with the package; the guarantee replaces as much gear as it adds
+			Data.GearCatergoriesUnlocked = 3;
+			GachaManager.Instance.GearCategoryUnlocked();
+			Data.AddGachaDraws(GachaManager.DRAW_GACHA_BUY, 9);
 			Run("click " + PAID + "BuyButtons2", "wait 5");
 			Assert.Equal(130, (int)Data.SoftCurrency);
 			Assert.True(Data.GearsRewarded.Count(_id => GachaManager.Instance.GearPool[_id].Rarity >= 3) >= 2);
+			Assert.Equal(21, Data.GearsRewarded.Count);
 			Assert.False(shop.BuyButtons[1].interactable);
 			Assert.False(shop.BuyButtons[2].interactable);
 			OkReward(PAID);

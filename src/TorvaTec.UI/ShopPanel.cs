@@ -283,14 +283,16 @@ namespace TorvaTec.UI
                 }
             }
             // now remove the gear from the rewards list, that has enough here...
+            int leftToRemove = guaranteedCount;
             foreach (GearData gear in m_removeList)
             {
-                if (m_rewardedGearList[gear] > guaranteedCount)
+                if (m_rewardedGearList[gear] > leftToRemove)
                 {
-                    m_rewardedGearList[gear] -= guaranteedCount;
+                    m_rewardedGearList[gear] -= leftToRemove;
                 }
                 else
                 {
+                    leftToRemove -= m_rewardedGearList[gear];
                     m_rewardedGearList.Remove(gear);
                 }
             }

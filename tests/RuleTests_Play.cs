@@ -165,6 +165,12 @@ namespace TorvaTec.Tests
 			Run("wait 1");
 			Assert.Equal(Playfield.GAMESTATUS_LOST, Field.GameStatus);
 			Assert.Equal(Game.STATE_PAUSED, State);
+
+			// giving up while a city falls leaves the editor's cities whole
+			Run("click GameUI/PausePanel/BottomNavigation/GiveUp", "wait 1", "click " + EDITOR + "OnTestLevel", "wait 3");
+			A.SetToNeutralOwner();
+			Run("wait 0.1", "click GameUI/PlayingPanel/Pause", "click GameUI/PausePanel/BottomNavigation/GiveUp", "wait 1");
+			Assert.All(Field.CityList.Where(_c => _c.Owner.IsNeutral()), _c => Assert.True(_c.CityVisuals.NeutralStateObject.activeSelf));
 		}
 	}
 }

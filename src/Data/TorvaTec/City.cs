@@ -54,6 +54,7 @@ namespace TorvaTec {
         private Tweener m_spawnPlayerCityTween;
         private Tweener m_spawnUpgradeTween;
         private Tweener m_spawnNeutralNodeTween;
+        private Tweener m_removeTween;
 
         #region Public Methods
 
@@ -121,6 +122,7 @@ namespace TorvaTec {
             KillTween(ref m_spawnPlayerCityTween);
             KillTween(ref m_spawnNeutralNodeTween);
             KillTween(ref m_spawnUpgradeTween);
+            KillTween(ref m_removeTween);
 
             m_baseObject = null;
 
@@ -882,7 +884,7 @@ namespace TorvaTec {
         private void Remove(float _removeTime) {
 
             if (m_cityObject != null) {
-                m_cityObject
+                m_removeTween = m_cityObject
                     .DOScale(0.0f, _removeTime)
                     .SetEase(Ease.InCirc)
                     .OnComplete(RemoveComplete);

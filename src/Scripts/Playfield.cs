@@ -418,7 +418,9 @@ public class Playfield : MonoBehaviour {
 		reader.Read<string>();									// Levelname
 		reader.Read<bool>();										// ConquerNeutrals
 		reader.Read<bool>();										// Tutorial
-  	return reader.Read<int>();							// NumEnemies
+		int numEnemies = reader.Read<int>();		// NumEnemies
+		reader.Dispose();
+		return numEnemies;
 	}
 
 	public bool IsSelectedPlanetTutorial(string _planet) {
@@ -428,7 +430,9 @@ public class Playfield : MonoBehaviour {
 		// level specification
 		reader.Read<string>();									// Levelname
 		reader.Read<bool>();										// ConquerNeutrals
-		return reader.Read<bool>();							// Tutorial
+		bool tutorial = reader.Read<bool>();		// Tutorial
+		reader.Dispose();
+		return tutorial;
 	}
 
 	public int PlanetColor(string _planet) {
@@ -441,7 +445,9 @@ public class Playfield : MonoBehaviour {
 		reader.Read<int>();											// NumEnemies
 		reader.Read<int>();											// terrain
 		reader.Read<float>();										// terrainRot
-		return reader.Read<int>();							// color
+		int color = reader.Read<int>();					// color
+		reader.Dispose();
+		return color;
 	}
 
 	public void InitForLevelEditor(string _name, bool _conquerNeutral, bool _tutorial) {

@@ -319,8 +319,7 @@ namespace TorvaTec {
                     break;
 
                 case CardData.EffectEnum.RANDOM:
-                    Boost(GachaManager.Instance.GetRandomCard(_cardData.Target), _playerId);
-                    break;
+                    return Boost(GachaManager.Instance.GetRandomCard(_cardData.Target), _playerId);
             }
 
             if (addedFriendlyEffect) {

@@ -690,7 +690,7 @@ namespace TorvaTec
 
                 RaycastHit hit;
                 City city = null;
-                Ray ray = m_camera.ScreenPointToRay(Input.mousePosition);
+                Ray ray = m_camera.ScreenPointToRay(_pos);
                 if (Physics.Raycast(ray, out hit))
                 {
                     city = hit.transform.GetComponent<City>();

@@ -96,6 +96,15 @@ namespace TorvaTec.Tests
 			Run("wait 10");
 			Assert.True(Field.BarrierList[0].Closed);
 			Assert.False(C.ConnectionHandler.HasConnectionTo(M));
+
+			// a cut line retracts to its end even when its city's line speed changes meanwhile
+			Run("drag " + At(A) + " " + At(N), "wait 1");
+			Connection line = A.ConnectionHandler.Connections.First();
+			A.ConnectionHandler.CutConnection(line);
+			Run("wait 0.1");
+			Assert.True(A.Boost(Card("Overdrive"), 1));
+			Run("wait 5");
+			Assert.Equal(Connection.STATE_KILLED, line.GetState());
 		}
 
 		[Fact]
@@ -186,6 +195,12 @@ namespace TorvaTec.Tests
 			Run("wait 1");
 			Assert.Equal(Playfield.GAMESTATUS_LOST, Field.GameStatus);
 			Assert.Equal(Game.STATE_PAUSED, State);
+
+			// giving up while a city falls leaves the editor's cities whole
+			Run("click GameUI/PausePanel/BottomNavigation/GiveUp", "wait 1", "click " + EDITOR + "OnTestLevel", "wait 3");
+			A.SetToNeutralOwner();
+			Run("wait 0.1", "click GameUI/PlayingPanel/Pause", "click GameUI/PausePanel/BottomNavigation/GiveUp", "wait 1");
+			Assert.All(Field.CityList.Where(_c => _c.Owner.IsNeutral()), _c => Assert.True(_c.CityVisuals.NeutralStateObject.activeSelf));
 		}
 
 		[Fact]

@@ -15,14 +15,13 @@ public static class ES2
 	#endregion
 
 	#region internal methods
-	internal static string FilePath(string _identifier)
+	internal static string FilePath(string _identifier, ES2Settings.SaveLocation _location = ES2Settings.SaveLocation.File)
 	{
+		if (_location == ES2Settings.SaveLocation.PlayerPrefs)
+		{
+			return Path.Combine(Application.persistentDataPath, "PlayerPrefs", _identifier);
+		}
 		return Path.IsPathRooted(_identifier) ? _identifier : Path.Combine(Application.persistentDataPath, _identifier);
-	}
-
-	internal static string PlayerPrefsPath(string _identifier)
-	{
-		return Path.Combine(Application.persistentDataPath, "PlayerPrefs", _identifier);
 	}
 
 	internal static byte[] LoadResource(string _identifier)

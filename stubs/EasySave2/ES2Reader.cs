@@ -31,19 +31,13 @@ public class ES2Reader : IDisposable
 		switch (_settings.saveLocation)
 		{
 			case ES2Settings.SaveLocation.File:
-				string path = ES2.FilePath(_identifier);
+			case ES2Settings.SaveLocation.PlayerPrefs:
+				string path = ES2.FilePath(_identifier, _settings.saveLocation);
 				if (!File.Exists(path))
 				{
 					throw new FileNotFoundException("ES2: no file " + path);
 				}
 				return new ES2Reader(File.ReadAllBytes(path));
-			case ES2Settings.SaveLocation.PlayerPrefs:
-				string key = ES2.PlayerPrefsPath(_identifier);
-				if (!File.Exists(key))
-				{
-					throw new FileNotFoundException("ES2: no PlayerPrefs key " + _identifier);
-				}
-				return new ES2Reader(File.ReadAllBytes(key));
 			case ES2Settings.SaveLocation.Resources:
 				return new ES2Reader(ES2.LoadResource(_identifier));
 			default:

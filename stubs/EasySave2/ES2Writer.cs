@@ -62,18 +62,14 @@ public class ES2Writer : IDisposable
 		switch (m_settings.saveLocation)
 		{
 			case ES2Settings.SaveLocation.File:
-				string path = ES2.FilePath(m_identifier);
+			case ES2Settings.SaveLocation.PlayerPrefs:
+				string path = ES2.FilePath(m_identifier, m_settings.saveLocation);
 				string folder = Path.GetDirectoryName(path);
 				if (!string.IsNullOrEmpty(folder))
 				{
 					Directory.CreateDirectory(folder);
 				}
 				File.WriteAllBytes(path, stream.ReadAllBytes());
-				break;
-			case ES2Settings.SaveLocation.PlayerPrefs:
-				string key = ES2.PlayerPrefsPath(m_identifier);
-				Directory.CreateDirectory(Path.GetDirectoryName(key));
-				File.WriteAllBytes(key, stream.ReadAllBytes());
 				break;
 			case ES2Settings.SaveLocation.Resources:
 				throw new NotSupportedException("ES2Writer: Resources are read-only");

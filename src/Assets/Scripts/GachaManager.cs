@@ -101,8 +101,8 @@ namespace TorvaTec
             CreateEditorCardPool();
 
             //init draw pools  
-            m_difficultyDrawPools = new List<int>[5];
-            for (int i = 0; i < 5; i++) m_difficultyDrawPools[i] = new List<int>();
+            m_difficultyDrawPools = new List<int>[Game.NUM_DIFFICULTIES];
+            for (int i = 0; i < Game.NUM_DIFFICULTIES; i++) m_difficultyDrawPools[i] = new List<int>();
             m_adDrawPool = new List<int>();
             m_buyDrawPool = new List<int>();
         }
@@ -160,8 +160,8 @@ namespace TorvaTec
         public void LoadGearPool()
         {
             // init the lists
-            m_rarityGearPools = new List<int>[5];
-            for (int i = 0; i < 5; i++)
+            m_rarityGearPools = new List<int>[NUM_RARITIES];
+            for (int i = 0; i < NUM_RARITIES; i++)
             {
                 m_rarityGearPools[i] = new List<int>();
 
@@ -247,7 +247,7 @@ namespace TorvaTec
         // save the draw pools
         public void SaveDrawPools(ES2Writer _writer)
         {
-            for (int i = 0; i < 5; i++) _writer.Write(m_difficultyDrawPools[i]);
+            for (int i = 0; i < Game.NUM_DIFFICULTIES; i++) _writer.Write(m_difficultyDrawPools[i]);
             _writer.Write(m_adDrawPool);
             _writer.Write(m_buyDrawPool);
         }
@@ -255,7 +255,7 @@ namespace TorvaTec
         // load the draw pools
         public void LoadDrawPools(ES2Reader _reader)
         {
-            for (int i = 0; i < 5; i++) m_difficultyDrawPools[i] = _reader.ReadList<int>();
+            for (int i = 0; i < Game.NUM_DIFFICULTIES; i++) m_difficultyDrawPools[i] = _reader.ReadList<int>();
             m_adDrawPool = _reader.ReadList<int>();
             m_buyDrawPool = _reader.ReadList<int>();
         }
@@ -410,14 +410,14 @@ namespace TorvaTec
         public void CreateEditorCardPool()
         {
             EditorCardPool = new Dictionary<string, CardData>();
-            foreach (var key in CardPool)
+            foreach (var kv in CardPool)
             {
-                CardData card = key.Value;
+                CardData card = kv.Value;
                 //only directly affecting cards are in the pool
                 if (card.Target != CardData.TargetEnum.ENEMY_NODE && card.Target != CardData.TargetEnum.PLAYER_NODE) continue;
                 //time limited spells only!
                 if (card.Duration <= 0.0f && card.Type != CardData.TypeEnum.BOOSTER) continue;
-                EditorCardPool.Add(key.Key, key.Value);
+                EditorCardPool.Add(kv.Key, kv.Value);
             }
 
 

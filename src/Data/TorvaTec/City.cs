@@ -764,7 +764,7 @@ namespace TorvaTec {
             m_cityObject = m_animationController.transform;
 
             m_spawnUpgradeTween = m_cityObject
-                .DOPunchRotation(Vector3.one,GraphicManager.Instance.ToggleUpgradeDuration,STATE_INACTIVE,1)
+                .DOPunchRotation(Vector3.one,GraphicManager.Instance.ToggleUpgradeDuration,10,1)
                 .SetEase(Ease.OutCubic)
                 .OnComplete(SpawnUpgradeComplete);
 

@@ -23,7 +23,7 @@ namespace TorvaTec
 		public Material[] PlayerMaterialsUpgrade;
 
 		public Color [] RarityColors;
-		public Color[] PlayerColors = new Color[5];
+		public Color[] PlayerColors = new Color[Playfield.MAX_PLAYERS];
 		public Color[] PlanetColors;
 
 		[Tooltip( "Player Color is blended with this color rgb value, by this color alpha value" )]

@@ -63,7 +63,7 @@ namespace TorvaTec
 			get { return m_instance != null ? m_instance : (m_instance = FindObjectOfType<Game>()); }
 		}
 
-		[Range (0,4)]
+		[Range (DIFFICULTY_EASY,DIFFICULTY_INSANE)]
 		public int Difficulty;
 		public string[] DifficultyNames;
 
@@ -685,8 +685,8 @@ namespace TorvaTec
 		{
 			int rewardedCoins = (int)Player.PersistentData.PointsForPaidMode < (int)GachaManager.NeededPointsForPaidMode ? GachaManager.Instance.CoinRewardsWon[Difficulty] : GachaManager.Instance.CoinRewardsWonPaid[Difficulty];
 			
-			PersistentPlayerData player = Player.PersistentData;
-			player.SoftCurrency += rewardedCoins;
+			PersistentPlayerData playerData = Player.PersistentData;
+			playerData.SoftCurrency += rewardedCoins;
 
 			GameUI.Instance.LevelSuceededPanel.GetComponent <WinPanel>().RewardedCoins = rewardedCoins;
 		}

@@ -85,7 +85,7 @@ namespace TorvaTec.UI
 				currentStarCount = persistentData.LevelDifficulty[data.Id] + 1;
 			}
 
-			for (var i = 0; i < 5; i++)
+			for (var i = 0; i < Game.NUM_DIFFICULTIES; i++)
 			{
 				Stars[i].gameObject.SetActive(i < data.Difficulties);
 			}

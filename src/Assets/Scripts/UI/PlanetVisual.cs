@@ -91,7 +91,7 @@ namespace TorvaTec.UI
                 levelDifficulty = persistantData.LevelDifficulty[Data.Id] + 1;
             }
 
-            for (int a = 0; a < 5; a++)
+            for (int a = 0; a < Game.NUM_DIFFICULTIES; a++)
 			{
 				Stars[a].gameObject.SetActive(a < Data.Difficulties);
             }

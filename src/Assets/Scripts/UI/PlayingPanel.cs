@@ -55,9 +55,9 @@ namespace TorvaTec.UI
             CurrentGearPanel.GearIconRarity.sprite = SpriteManager.Instance.GetSprite("gear_object_" + _gear.IconName + "_color");
             CurrentGearPanel.GearIconRarity.color = GraphicManager.Instance.RarityColors[_gear.Rarity];
 
-            int cardsinHand = _cardList.Count < 3 ? _cardList.Count : 3;
+            int cardsinHand = _cardList.Count < MAX_ACTIVE_CARDS ? _cardList.Count : MAX_ACTIVE_CARDS;
 
-            for (int a = 0; a < 3; a++)
+            for (int a = 0; a < MAX_ACTIVE_CARDS; a++)
             {
                 PlayCardHandler handler = CurrentGearPanel.PlayCardHandlerList[a];
                 handler.gameObject.SetActive(false);

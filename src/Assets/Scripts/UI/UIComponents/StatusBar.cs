@@ -306,10 +306,10 @@ namespace TorvaTec
 	            }
 
                 StatusBarData newData = new StatusBarData {
-                    Type = (StatusBarType)( int.Parse( lineData[0] ) ),
-                    Icon = SpriteManager.Instance.GetSprite( lineData[1].Trim() ),
-                    Header = lineData[2].Trim(),
-                    Text = lineData[3].Trim()
+                    Type = (StatusBarType)( int.Parse( lineData[StatusBarData.TYPE_DATA] ) ),
+                    Icon = SpriteManager.Instance.GetSprite( lineData[StatusBarData.ICON_DATA].Trim() ),
+                    Header = lineData[StatusBarData.HEADER_DATA].Trim(),
+                    Text = lineData[StatusBarData.TEXT_DATA].Trim()
                 };
 
                 m_statusDataList.Add( newData );

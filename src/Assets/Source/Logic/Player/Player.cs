@@ -283,12 +283,12 @@ namespace TorvaTec
         private void InitActiveCards()
         {
             // initial added cards
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < PlayingPanel.MAX_ACTIVE_CARDS; i++)
             {
                 if (CurrentCards.Count == 0)
                     break;
 
-                if (ActiveCards.Count == 3)
+                if (ActiveCards.Count == PlayingPanel.MAX_ACTIVE_CARDS)
                     break;
 
                 CardData cardData = CurrentCards[0];
@@ -305,7 +305,7 @@ namespace TorvaTec
             if (CurrentCards.Count == 0)
                 return null;
 
-            if (ActiveCards.Count == 3)
+            if (ActiveCards.Count == PlayingPanel.MAX_ACTIVE_CARDS)
                 return null;
 
             CardData cardData = CurrentCards[0];

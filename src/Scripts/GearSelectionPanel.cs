@@ -65,8 +65,8 @@ namespace TorvaTec.UI
 
             if (CategoryLocks[_newCategory].activeSelf && GearCategories[_newCategory].GetComponent<Toggle>().isOn)
             {
-                GearCategoryData gearData = GachaManager.Instance.GearCategories[_newCategory];
-                GameUI.Instance.PlanetSelectionPanel.GetComponent<PlanetSelectionPanel>().ToolTip.Show(GearCategories[_newCategory].transform.position, GachaManager.Instance.GearCategories[_newCategory].Name + "<sprite=0> " + gearData.Stars + " to unlock!");
+                GearCategoryData categoryData = GachaManager.Instance.GearCategories[_newCategory];
+                GameUI.Instance.PlanetSelectionPanel.GetComponent<PlanetSelectionPanel>().ToolTip.Show(GearCategories[_newCategory].transform.position, GachaManager.Instance.GearCategories[_newCategory].Name + "<sprite=0> " + categoryData.Stars + " to unlock!");
             }
             else if (!CategoryLocks[_newCategory].activeSelf && GearCategories[_newCategory].GetComponent<Toggle>().isOn)
             {

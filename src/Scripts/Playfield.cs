@@ -84,7 +84,7 @@ public class Playfield : MonoBehaviour {
 
 	  Boundaries = new Rect();
 		Initialized = false;
-		m_terrainId = PLAYER_INVALID;
+		m_terrainId = -1;
     StandardNodeData = Utils.InstantiateFromResource<NodeData>("Playfield/Data/NodeData_Base", transform, string.Empty);
   }
   
@@ -176,7 +176,7 @@ public class Playfield : MonoBehaviour {
 
 	public PlayerData AllCitiesConquered() {
 	  var numCities = CityList.Count;
-		var numAiCities = 0;
+		var numNeutralCities = 0;
 
 	  foreach (var player in PlayerList) {
       player.Value.NumCities = 0;
@@ -194,7 +194,7 @@ public class Playfield : MonoBehaviour {
 		  cityOwner.NumCities += 1;
 
 			if (cityOwner.IsNeutral()) {
-				numAiCities++;
+				numNeutralCities++;
 			}
 
 		  if (cityOwner.NumCities >= numCities && readyCities) {
@@ -209,7 +209,7 @@ public class Playfield : MonoBehaviour {
 		foreach(var p in PlayerList) {
 			var player = p.Value;
 			if (!player.IsNeutral()) {
-				if ((player.NumCities + numAiCities) >= numCities) {
+				if ((player.NumCities + numNeutralCities) >= numCities) {
 					return player;
 				}
 				if (player.NumCities == 0) {
@@ -263,8 +263,8 @@ public class Playfield : MonoBehaviour {
 			barrier.Destroy();
 		}
 
-    foreach (var ada in AiPlayers) {
-      ada.Destroy();
+    foreach (var aiPlayer in AiPlayers) {
+      aiPlayer.Destroy();
     }
 
     DestroyPlayerData();
@@ -318,15 +318,15 @@ public class Playfield : MonoBehaviour {
       node.Data.Load(reader);
 			var card = reader.Read<string>();
 			if (card != "none") {
-				node.CardsAfterLanding[0] = GachaManager.Instance.GetCardFromPool(card);
+				node.CardsAfterLanding[City.CARD_UPGRADE] = GachaManager.Instance.GetCardFromPool(card);
 			}
 			card = reader.Read<string>();
 			if (card != "none") {
-				node.CardsAfterLanding[1] = GachaManager.Instance.GetCardFromPool(card);
+				node.CardsAfterLanding[City.CARD_BOOSTER] = GachaManager.Instance.GetCardFromPool(card);
 			}
 			card = reader.Read<string>();
 			if (card != "none") {
-				node.CardsAfterLanding[2] = GachaManager.Instance.GetCardFromPool(card);
+				node.CardsAfterLanding[City.CARD_DEBUFF] = GachaManager.Instance.GetCardFromPool(card);
 			}
 	    node.Container.VirusCount = virusCount;
 			if (!node.Owner.IsNeutral()) {
@@ -472,8 +472,8 @@ public class Playfield : MonoBehaviour {
 			else {
 				var levelEditor = UI.GameUI.Instance.LevelEditPanel.GetComponent<UI.LevelEditor>();
 				levelEditor.PlaceNode(Input.mousePosition, _gameObject);
-				var b = _gameObject.GetComponent<UI.DragHandler>();
-				b.MessageDelivered = true;
+				var dragHandler = _gameObject.GetComponent<UI.DragHandler>();
+				dragHandler.MessageDelivered = true;
 			}
     }
   }
@@ -544,7 +544,7 @@ public class Playfield : MonoBehaviour {
 			if (!player.Value.IsAi()) {
 				continue;
 			}
-			var aiPlayer = (PlayerAi)Utils.InstantiateFromResource<PlayerAi>(AI_VARIATIONS[player.Value.Id - 2], transform, "Ai" + AiPlayers.Count);
+			var aiPlayer = Utils.InstantiateFromResource<PlayerAi>(AI_VARIATIONS[player.Value.Id - 2], transform, "Ai" + AiPlayers.Count);
 			var gear = GachaManager.Instance.GetTutorialGear("Ai" + Game.Instance.Difficulty + LevelName)
 						    ?? GachaManager.Instance.DrawGacha(0, Game.Instance.Difficulty);
 			aiPlayer.Init(player.Value, PlayerAi.AI_DIFF[Game.Instance.Planet], gear);
@@ -569,15 +569,15 @@ public class Playfield : MonoBehaviour {
       throw new ApplicationException("card data not found in game object");
     }
 
-	  var bar = true;
+	  var isTargetValid = true;
 		switch (data.Target) {
 			case CardData.TargetEnum.BARRIER:
 			case CardData.TargetEnum.PLAYER_NODE:
 			case CardData.TargetEnum.ENEMY_NODE:
-				bar = false;
+				isTargetValid = false;
 				break;
 		}
-	  if (!Game.Instance.Player.Data.IsAllowedToUseCard() || !bar) {
+	  if (!Game.Instance.Player.Data.IsAllowedToUseCard() || !isTargetValid) {
       dragHandler.ResetPosition(true);
       return;
     }
@@ -615,7 +615,7 @@ public class Playfield : MonoBehaviour {
     if (HumanPlayers == null) {
       HumanPlayers = new List<PlayerData>();
     }
-    var player = (PlayerData)Utils.InstantiateFromResource<PlayerData>("Playfield/Data/PlayerData", transform, "PlayerData" + _id);
+    var player = Utils.InstantiateFromResource<PlayerData>("Playfield/Data/PlayerData", transform, "PlayerData" + _id);
     player.SetId(_id);
 
     if (player.IsHuman()) {
@@ -642,8 +642,8 @@ public class Playfield : MonoBehaviour {
   }
 
 	private void DestroyAiPlayers() {
-		foreach (var ada in AiPlayers) {
-			Destroy(ada.gameObject);
+		foreach (var aiPlayer in AiPlayers) {
+			Destroy(aiPlayer.gameObject);
 		}
 		AiPlayers.Clear();
 	}

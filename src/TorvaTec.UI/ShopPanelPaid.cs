@@ -66,8 +66,8 @@ namespace TorvaTec.UI
                 throw new ApplicationException("only cheaters can cause this!");
 
             MasterAudio.PlaySoundAndForget("ui_button");
-            int payment = int.Parse(_button);
-            switch (payment)
+            int shopItem = int.Parse(_button);
+            switch (shopItem)
             {
                 case SHOP_ITEM_BASIC_GEAR:
                     if ((int)m_data.SoftCurrency < (int)GachaManager.BasicGearPrice)
@@ -75,7 +75,7 @@ namespace TorvaTec.UI
 
                     m_data.SoftCurrency -= GachaManager.BasicGearPrice;
                     SoftCurrency.text = m_data.SoftCurrency.ToString();
-                    m_data.AddGachaDraws(payment, GachaManager.BasicGearGachas);
+                    m_data.AddGachaDraws(shopItem, GachaManager.BasicGearGachas);
                     break;
 
                 case SHOP_ITEM_LIEUTENANTS_GEAR:
@@ -98,7 +98,7 @@ namespace TorvaTec.UI
             SaveGameManager.Instance.Save();
             UpdateBuyButtons();
             UpdateCurrencyText();
-            OpenGachaDraws(payment);
+            OpenGachaDraws(shopItem);
         }
 
         void OpenGachaDraws(int _shopItem)

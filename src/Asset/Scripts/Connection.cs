@@ -221,15 +221,15 @@ namespace TorvaTec {
 
       int numOfVirus = m_virusList.Count;
       // check which virus is at the front
-      var maxDist = float.MaxValue;
+      var minDist = float.MaxValue;
       var frontMostVirus = m_virusList[0];
 
       for (int i = 0; i < numOfVirus; i++) {
         var aVirus = m_virusList[i];
         var dist = Math.DistanceManhatten(aVirus.transform.position, aVirus.Target);
         // for now compare position to last target, might compare with next elements latter
-        if (dist < maxDist) {
-          maxDist = dist;
+        if (dist < minDist) {
+          minDist = dist;
           frontMostVirus = aVirus;
         }
       }

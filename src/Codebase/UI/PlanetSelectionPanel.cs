@@ -579,16 +579,16 @@ namespace TorvaTec.UI
 		{
 			var _ps = GameUI.Instance.PlanetSelectionPanel.GetComponent<PlanetSelectionPanel>();
 
-			var _systemData = _ps.PlanetVisual.Data;
+			var _planetData = _ps.PlanetVisual.Data;
 			var _playerData = Game.Instance.Player.PersistentData;
 
 			// planets which are elite (in the middle of each system) have more difficulties and start at a higher offset
-			var _offset = _systemData.Elite ? 2 : 0;
+			var _offset = _planetData.Elite ? Game.ELITE_DIFFICULTY : 0;
 
-			if(_playerData.LevelDifficulty.ContainsKey(_systemData.Id))
+			if(_playerData.LevelDifficulty.ContainsKey(_planetData.Id))
 			{
-				var _idx = _playerData.LevelDifficulty[_systemData.Id];
-				Game.Instance.Difficulty = _idx < _systemData.Difficulties - 1 ? _idx + 1 + _offset : _idx + _offset;
+				var _idx = _playerData.LevelDifficulty[_planetData.Id];
+				Game.Instance.Difficulty = _idx < _planetData.Difficulties - 1 ? _idx + 1 + _offset : _idx + _offset;
 			}
 			else
 				Game.Instance.Difficulty = 0 + _offset;

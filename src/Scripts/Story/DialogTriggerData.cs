@@ -22,14 +22,14 @@ namespace TorvaTec.Story {
 
     public int Repeat { get; private set; }
 
-    public void ParseData(string[] _gearData) {
-      DialogId = int.Parse(_gearData[DATA_TRIGGER_DIALOG_ID].Trim());
-      State = _gearData[DATA_TRIGGER_STATE].Trim();
-      Trigger1 = _gearData[DATA_TRIGGER_TRIGGER1].Trim();
-      TriggerValue1 = _gearData[DATA_TRIGGER_TRIGGER_VALUE1].Trim();
-      Trigger2 = _gearData[DATA_TRIGGER_TRIGGER2].Trim();
-      TriggerValue2 = _gearData[DATA_TRIGGER_TRIGGER_VALUE2].Trim();
-      Repeat = int.Parse(_gearData[DATA_TRIGGER_REPEAT].Trim());
+    public void ParseData(string[] _triggerData) {
+      DialogId = int.Parse(_triggerData[DATA_TRIGGER_DIALOG_ID].Trim());
+      State = _triggerData[DATA_TRIGGER_STATE].Trim();
+      Trigger1 = _triggerData[DATA_TRIGGER_TRIGGER1].Trim();
+      TriggerValue1 = _triggerData[DATA_TRIGGER_TRIGGER_VALUE1].Trim();
+      Trigger2 = _triggerData[DATA_TRIGGER_TRIGGER2].Trim();
+      TriggerValue2 = _triggerData[DATA_TRIGGER_TRIGGER_VALUE2].Trim();
+      Repeat = int.Parse(_triggerData[DATA_TRIGGER_REPEAT].Trim());
     }
   }
 }

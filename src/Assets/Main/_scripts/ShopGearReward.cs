@@ -44,11 +44,11 @@ namespace TorvaTec.UI
 
         public void OnGearInfo(string _id)
         {
-            int temp = int.Parse(_id);
-            if (!m_gear[temp].GetComponent<Toggle>().isOn)
+            int index = int.Parse(_id);
+            if (!m_gear[index].GetComponent<Toggle>().isOn)
                 return;
-            var selectedObject = m_gear[temp];
-            GameUI.Instance.PlanetSelectionPanel.GetComponent<PlanetSelectionPanel>().GearCardToolTip.Show(m_gearList[temp], selectedObject.transform.position);
+            var selectedObject = m_gear[index];
+            GameUI.Instance.PlanetSelectionPanel.GetComponent<PlanetSelectionPanel>().GearCardToolTip.Show(m_gearList[index], selectedObject.transform.position);
         }
 
         public void OnOkButton()

@@ -85,13 +85,13 @@ namespace TorvaTec.UI
       Vector3 placementPosition;
       var collider = _node.GetComponentInChildren<SphereCollider>();
       collider.enabled = false;
-      bool collision = this.GetPosition(_touchPos, out placementPosition);
-      if(collision)
+      bool canPlace = this.GetPosition(_touchPos, out placementPosition);
+      if(canPlace)
       {
-        collision = !CheckNodeCollision(_node, placementPosition);
+        canPlace = !CheckNodeCollision(_node, placementPosition);
       }
       collider.enabled = true;
-      if(!collision)
+      if(!canPlace)
       {
         _node.GetComponentInChildren<DragHandler>().ResetPosition(true);
         return;
@@ -101,8 +101,8 @@ namespace TorvaTec.UI
       string nodeName = _node.name;
       if(nodeName.Contains("Player"))
       {
-        var regex = System.Text.RegularExpressions.Regex.Match(nodeName, @"\d+");
-        var playerId = int.Parse(regex.Value);
+        var match = System.Text.RegularExpressions.Regex.Match(nodeName, @"\d+");
+        var playerId = int.Parse(match.Value);
         node = ObjectManager.Instance.NodePool.Spawn("City").GetComponent<City>();
         (node as City).Init(Game.Instance.Playfield.PlayerList[playerId], 50.0f, placementPosition, 0.0f, true);
       }
@@ -123,13 +123,13 @@ namespace TorvaTec.UI
       Vector3 placementPosition;
       var collider = _node.GetComponentInChildren<SphereCollider>();
       collider.enabled = false;
-      bool collision = this.GetPosition(_touchPos, out placementPosition);
-      if(collision)
+      bool canPlace = this.GetPosition(_touchPos, out placementPosition);
+      if(canPlace)
       {
-        collision = !this.CheckNodeCollision(_node, placementPosition);
+        canPlace = !this.CheckNodeCollision(_node, placementPosition);
       }
       collider.enabled = true;
-      if(!collision)
+      if(!canPlace)
       {
         return false;
       }
@@ -521,7 +521,7 @@ namespace TorvaTec.UI
       this.m_camera = Camera.main;
 
       // Node-Farbe zuweisen
-      for(int i = 1; i < 5; i++)
+      for(int i = 1; i < Playfield.MAX_PLAYERS; i++)
       {
         ContainerRenderers[i - 1].material.SetColor("_ColorA", GraphicManager.Instance.PlayerColors[i]);
       }
@@ -604,8 +604,7 @@ namespace TorvaTec.UI
         _pos = Vector3.zero;
         return false;
       }
-      Vector3 pos = hitInfo.point;
-      _pos = pos;
+      _pos = hitInfo.point;
       return true;
     }
 
@@ -688,10 +687,10 @@ namespace TorvaTec.UI
         ValueSlider.gameObject.SetActive(!neutral);
         if(!neutral)
         {
-          int defense = (int)city.Container.VirusCount;
+          int virusCount = (int)city.Container.VirusCount;
           this.ValueSlider.minValue = 0.0f;
           this.ValueSlider.maxValue = city.Data.Space;
-          this.ValueSlider.Set(defense, false);
+          this.ValueSlider.Set(virusCount, false);
         }
         this.OnSliderValueChange("SliderVirusCount");
         this.UpdateBaseData();

@@ -499,11 +499,11 @@ namespace TorvaTec
 
 				if (m_currentCard.Target == CardData.TargetEnum.PLAYER_NODE)
 				{
-					CardFill.fillAmount = m_node.Data.BoosterDuration / (float)m_currentCard.Duration;
+					CardFill.fillAmount = m_node.Data.BoosterDuration / m_currentCard.Duration;
 				}
 				else if (m_currentCard.Target == CardData.TargetEnum.ENEMY_NODE)
 				{
-					CardFill.fillAmount = m_node.Data.DebuffDuration / (float)m_currentCard.Duration;
+					CardFill.fillAmount = m_node.Data.DebuffDuration / m_currentCard.Duration;
 				}
 			}
 		}

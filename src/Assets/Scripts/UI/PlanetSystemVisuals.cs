@@ -228,11 +228,11 @@ namespace TorvaTec.UI
 			Dictionary<int, PlanetSystemData> dictionary = new Dictionary<int, PlanetSystemData>();
 
 			TextAsset f = Resources.Load<TextAsset>(_file);
-			string[] temp = f.text.Split('\n');
-			foreach (string s in temp)
+			string[] lines = f.text.Split('\n');
+			foreach (string s in lines)
 			{
-				string tempS = s.Replace("\t", string.Empty);
-				string[] fileData = tempS.Split(';');
+				string sanitizedLine = s.Replace("\t", string.Empty);
+				string[] fileData = sanitizedLine.Split(';');
 
 				if (fileData[0] == string.Empty || fileData[0] == "\r")
 					continue;

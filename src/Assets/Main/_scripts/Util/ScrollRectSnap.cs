@@ -168,14 +168,13 @@ public class ScrollRectSnap : MonoBehaviour, IEventSystemHandler, IDragHandler, 
         Vector3 closest = Vector3.zero;
         float distance = Mathf.Infinity;
 
-        foreach (Vector3 item in m_scrollPositions)
+        foreach (Vector3 scrollPos in m_scrollPositions)
         {
-            Vector3 sp = item;
-            if (Vector3.Distance(_start, sp) >= distance)
+            if (Vector3.Distance(_start, scrollPos) >= distance)
                 continue;
 
-            distance = Vector3.Distance(_start, sp);
-            closest = sp;
+            distance = Vector3.Distance(_start, scrollPos);
+            closest = scrollPos;
         }
         return closest;
     }

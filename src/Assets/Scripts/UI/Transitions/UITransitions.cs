@@ -2,7 +2,6 @@ using UnityEngine;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 using LORVIVIOLib.FSM;
-using System.Collections.Generic;
 
 namespace TorvaTec.UI
 {
@@ -19,8 +18,6 @@ namespace TorvaTec.UI
         public GameObject ShopBar;
 	    public Camera UICamera;
 	    public GameObject UIRoot;
-
-        private static Dictionary<string, int> afk;
 
 	    public void TransitionUI( int _event, CanvasGroup _canvasGroup )
 	    {

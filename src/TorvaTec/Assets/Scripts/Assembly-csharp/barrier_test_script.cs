@@ -6,16 +6,16 @@ namespace TorvaTec
 	{
 		public GameObject barrierReference;
 		
-		private BarrierAnimationController m_blockerControllerRef;
+		private BarrierAnimationController m_barrierControllerRef;
 		
 		// Use this for initialization
 		void Start ()
 		{
-			m_blockerControllerRef = barrierReference.GetComponent<BarrierAnimationController>();
+			m_barrierControllerRef = barrierReference.GetComponent<BarrierAnimationController>();
 			
-			m_blockerControllerRef.BarrierType = BarrierType.TEMPORAL;
-			m_blockerControllerRef.InitAnimations();
-			m_blockerControllerRef.BarrierAnimationState = BarrierAnimationState.NOT_ACTIVE;
+			m_barrierControllerRef.BarrierType = BarrierType.TEMPORAL;
+			m_barrierControllerRef.InitAnimations();
+			m_barrierControllerRef.BarrierAnimationState = BarrierAnimationState.NOT_ACTIVE;
 		}
 		
 		// Update is called once per frame

@@ -274,7 +274,7 @@ namespace TorvaTec
 		public void UpdateCityInfoLabel()
 		{
 			var city = (City)m_node;
-			var currentVirus = (int)((City)m_node).Container.VirusCount;
+			var currentVirus = (int)city.Container.VirusCount;
 			Label.text =  currentVirus + "/" + city.Data.Space;
 			if (currentVirus / (float)city.Data.Space < FLICKERTIME_ON && city.UnderAttack)
 			{

@@ -84,7 +84,7 @@ public class Playfield : MonoBehaviour {
 
 	  Boundaries = new Rect();
 		Initialized = false;
-		m_terrainId = -1;
+		m_terrainId = PLAYER_INVALID;
     StandardNodeData = Utils.InstantiateFromResource<NodeData>("Playfield/Data/NodeData_Base", transform, string.Empty);
   }
   
